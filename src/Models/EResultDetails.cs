@@ -1,0 +1,8 @@
+namespace maui_welletia.Models
+{
+    public class EResultDetails
+    {
+        public string Resulthtml { get; set; }
+    
+    }
+}

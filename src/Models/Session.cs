@@ -1,0 +1,9 @@
+namespace maui_welletia.Models
+{
+    public static class Session
+    {
+        public static string Registration { get; set; }
+        public static string FCm { get; set; }
+    }
+    
+}

@@ -1,0 +1,162 @@
+using maui_welletia.Models;
+using Microsoft.Maui.Storage;
+using Syncfusion.Maui.PullToRefresh;
+using System;
+using System.Diagnostics;
+using System.Net.Http;
+using System.Text.Json;
+
+namespace UIMock
+{
+    public partial class HomePage : ContentPage
+    {
+        private async void DownloadApk_Clicked(object sender, EventArgs e)
+        {
+            updateOverlay.IsVisible = false;
+
+            // Open URL
+            if (!string.IsNullOrEmpty(appurl))
+            {
+                try
+                {
+                    await Launcher.OpenAsync(appurl);
+                }
+                catch (Exception ex)
+                {
+                    await DisplayAlert("Error", "Cannot download APK: " + ex.Message, "OK");
+                }
+            }
+        }
+
+        private void OnUpdateOverlayDismiss(object sender, EventArgs e)
+        {
+            updateOverlay.IsVisible = false;
+        }
+
+        private void PullToRefresh_Refreshing(object sender, EventArgs e)
+        {
+            pullToRefresh.IsRefreshing = true;
+            getuserdetails();
+            pullToRefresh.IsRefreshing = false;
+        }
+
+        private void ViewAttendanceDetails(object sender, TappedEventArgs e)
+        {
+            var detailPage = new maui_welletia.Views.holidaysList();
+            Navigation.PushAsync(detailPage);
+        }
+
+        private void ViewAtt(object sender, TappedEventArgs e)
+        {
+            var detailPage = new maui_welletia.Views.StudentAttendance();
+            Navigation.PushAsync(detailPage);
+        }
+        private void mymessages(object sender, TappedEventArgs e)
+        {
+            var detailPage = new maui_welletia.Views.StudentMessages();
+            Navigation.PushAsync(detailPage);
+        }
+        private void myContent(object sender, TappedEventArgs e)
+        {
+
+#if ANDROID
+            var detailPage = new maui_welletia.Views.StuEcontent();
+            Navigation.PushAsync(detailPage);
+#elif WINDOWS
+            var detailPage = new maui_welletia.Views.StuEcontentWeb();
+            Navigation.PushAsync(detailPage);
+#endif
+
+
+        }
+        private void ViewResult(object sender, TappedEventArgs e)
+        {
+            var detailPage = new maui_welletia.Views.ResultMaster();
+            Navigation.PushAsync(detailPage);
+        }
+        private void ViewFee(object sender, TappedEventArgs e)
+        {
+            var feedlist = new maui_welletia.Views.FeeDashboardPage();
+            Navigation.PushAsync(feedlist);
+        }
+        private void ViewTransport(object sender, TappedEventArgs e)
+        {
+            var detailPage = new maui_welletia.Views.StuTransport();
+            Navigation.PushAsync(detailPage);
+        }
+
+        private void ViewTest(object sender, TappedEventArgs e)
+        {
+            var detailPage = new maui_welletia.Views.TestMarks();
+            Navigation.PushAsync(detailPage);
+        }
+        private void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
+        {
+            logoutOverlay.IsVisible = true;
+        }
+
+
+        private void OnLogoutOverlayDismiss(object sender, TappedEventArgs e)
+        {
+            logoutOverlay.IsVisible = false;
+        }
+
+        private void OnLogoutCancel(object sender, EventArgs e)
+        {
+            logoutOverlay.IsVisible = false;
+        }
+
+        private async void OnLogoutConfirm(object sender, EventArgs e)
+        {
+            logoutOverlay.IsVisible = false;
+
+            SecureStorage.Default.Remove("username");
+            SecureStorage.Default.Remove("password");
+            SecureStorage.Default.Remove("roleid");
+            Preferences.Remove("username");
+            Preferences.Remove("password");
+            Preferences.Remove("roleid");
+
+            Application.Current.Quit();
+        }
+        protected override bool OnBackButtonPressed()
+        {
+            logoutOverlay.IsVisible = true;
+            return true;
+        }
+
+        private void changepwd(object sender, TappedEventArgs e)
+        {
+            var changepwd = new maui_welletia.Views.ChangePassword();
+            Navigation.PushAsync(changepwd);
+        }
+
+        private void OnProfileTapped(object sender, TappedEventArgs e)
+        {
+            themeSwitch.IsToggled = Application.Current?.UserAppTheme == AppTheme.Dark;
+            profileOverlay.IsVisible = true;
+        }
+
+        private void OnThemeSwitchToggled(object sender, ToggledEventArgs e)
+        {
+            // Switch ON → Dark mode, OFF → Light mode
+            App.SetTheme(e.Value ? AppTheme.Dark : AppTheme.Light);
+        }
+        private void OnProfileOverlayDismiss(object sender, TappedEventArgs e)
+        {
+            profileOverlay.IsVisible = false;
+        }
+
+        private void OnProfileChangePassword(object sender, TappedEventArgs e)
+        {
+            profileOverlay.IsVisible = false;
+            var changepwd = new maui_welletia.Views.ChangePassword();
+            Navigation.PushAsync(changepwd);
+        }
+        private void OnProfileLogout(object sender, TappedEventArgs e)
+        {
+            profileOverlay.IsVisible = false;
+            TapGestureRecognizer_Tapped(sender, e);
+        }
+    }
+}

@@ -1,0 +1,101 @@
+using Syncfusion.Maui.Core;
+using UIMock.Models;
+using UIMock.Services;
+
+namespace UIMock;
+
+public partial class LoginPage : ContentPage
+{
+    private readonly ILogin _Login = new LoginService();
+
+    public LoginPage()
+    {
+        InitializeComponent();
+        BindingContext = new LoginPageViewModel();
+    }
+
+    public void showpopup(string message)
+    {
+        lblMessageText.Text = message;
+        messageOverlay.IsVisible = true;
+    }
+
+    private void OnMessageOverlayDismiss(object? sender, EventArgs e)
+    {
+        messageOverlay.IsVisible = false;
+    }
+
+    private bool ValidateLoginFields()
+    {
+        bool isValid = true;
+        
+        lblUserNameError.IsVisible = false;
+        lblPasswordError.IsVisible = false;
+
+        string username = UserName.Text?.Trim() ?? string.Empty;
+        string password = this.password.Text?.Trim() ?? string.Empty;
+
+        if (string.IsNullOrWhiteSpace(username))
+        {
+            lblUserNameError.Text = "Username is required";
+            lblUserNameError.IsVisible = true;
+            isValid = false;
+        }
+
+        if (string.IsNullOrWhiteSpace(password))
+        {
+            lblPasswordError.Text = "Password is required";
+            lblPasswordError.IsVisible = true;
+            isValid = false;
+        }
+
+        return isValid;
+    }
+
+    private async void Button_Clicked(object sender, EventArgs e)
+    {
+        if (!ValidateLoginFields())
+            return;
+
+        string token = "";
+        token = maui_welletia.Models.Session.FCm.ToString();
+        string username = this.UserName.Text;
+
+        // Show busy overlay
+        BusyOverlay.IsVisible = true;
+
+        UserInfo Aloginresultlist = await _Login.Login(UserName.Text, this.password.Text, token.ToString());
+
+        if (Aloginresultlist.username != "NA")
+        {
+            Preferences.Set("username", this.UserName.Text);
+            Preferences.Set("password", this.password.Text);
+
+            // Hide busy overlay
+            BusyOverlay.IsVisible = false;
+
+            // Delay for 3 seconds
+            await Task.Delay(3000);
+
+            maui_welletia.Models.Session.Registration = this.UserName.Text;
+            if (Aloginresultlist.RoleID == "5")
+            {
+                Preferences.Set("roleid", "5");
+                var HomePage = new HomePage();
+                await Navigation.PushAsync(HomePage);
+            }
+            else
+            {
+                Preferences.Set("roleid", Aloginresultlist.RoleID);
+                var StaffHome = new StaffHomePage();
+                await Navigation.PushAsync(StaffHome);
+            }
+        }
+        else
+        {
+            // Hide busy overlay
+            BusyOverlay.IsVisible = false;
+            showpopup("Invalid UserName and Password");
+        }
+    }
+}

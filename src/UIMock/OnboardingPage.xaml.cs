@@ -1,0 +1,68 @@
+using maui_welletia.Models;
+using System;
+using UIMock.Services;
+
+namespace UIMock
+{
+    public partial class OnboardingPage : ContentPage
+    {
+        private readonly ILogin _Login = new LoginService();
+        private string _deviceToken;
+        public OnboardingPage()
+        {
+            if (Preferences.ContainsKey("username").ToString() == "True"
+                )
+            {
+                LoginOnToken();
+            }
+            InitializeComponent();
+            BindingContext = new OnboardingPageViewModel();
+        }
+
+
+        public void showpopup(string message)
+        {
+            lblMessageText.Text = message;
+            messageOverlay.IsVisible = true;
+        }
+
+        private void OnMessageOverlayDismiss(object sender, EventArgs e)
+        {
+            messageOverlay.IsVisible = false;
+        }
+
+        private async void LoginOnToken()
+        { 
+
+            string UserName = Preferences.Get("username", "DefaultValue").ToString();
+            string Password = Preferences.Get("password", "DefaultValue").ToString();
+            string Roleid = Preferences.Get("roleid", "DefaultValue").ToString();
+            maui_welletia.Models.Global.Login logindata = await _Login.Login(UserName, Password, "NA");
+            if (logindata.username != "NA")
+            {
+                Session.Registration = UserName;
+                if (Roleid == "5")
+                {
+                    HomePage homePage = new();
+                    await Navigation.PushAsync(homePage);
+                }
+                else
+                {
+                    StaffHomePage staffHome = new();
+                    await Navigation.PushAsync(staffHome);
+
+                }
+
+            }
+            else
+            {
+
+                showpopup("Please Login Again");
+                LoginPage loginpage = new();
+                await Navigation.PushAsync(loginpage);
+
+            }
+
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace maui_welletia.ViewModels
+{
+    internal class StuAttendanceViewModel
+    {
+        public StuAttendanceViewModel()
+        {
+
+        }
+    }
+}

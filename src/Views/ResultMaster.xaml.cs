@@ -1,0 +1,49 @@
+namespace maui_welletia.Views;
+
+using maui_welletia.Models;
+using maui_welletia.Services.Messages;
+
+public partial class ResultMaster : ContentPage
+{
+    List<EResult> AttMonthList = new List<EResult>();
+
+    public ResultMaster()
+	{
+		InitializeComponent();
+
+        Result();
+    }
+
+    async public void Result()
+    {
+        ShowLoader(true);
+
+        BusyIndicator.IsRunning = true;
+
+        AttMonthList = await ((IMessages)new StuMessages()).GetStuResult();
+
+        monthList.ItemsSource = AttMonthList;
+
+        BusyIndicator.IsRunning = false;
+
+        ShowLoader(false);
+    }
+
+    void ShowLoader(bool show)
+    {
+        LoaderOverlay.IsVisible = show;
+        MainContent.IsEnabled = !show;
+    }
+
+    void ViewResult(object sender, TappedEventArgs e)
+    {
+        if (e != null)
+        {
+            var parameter = (TappedEventArgs)e;
+
+            var res = parameter.Parameter.ToString();
+
+            Navigation.PushAsync(new ResultView(res));
+        }
+    }
+}

@@ -1,0 +1,49 @@
+using maui_welletia.Models;
+using maui_welletia.Services.Messages;
+using maui_welletia.View;
+using System;
+using System.Net.Http;
+using System.Net.Http.Json;
+using System.Windows.Input;
+using Syncfusion.Maui.Core;
+
+namespace maui_welletia.Views;
+
+public partial class StuEcontent : ContentPage
+{
+    private List<Econtent> AttMonthList = new List<Econtent>();
+
+    public ICommand TapCommand => new Command<string>(async (url) =>
+    {
+        await Launcher.OpenAsync(url);
+    });
+
+    public StuEcontent()
+    {
+        InitializeComponent();
+        GetMessages();
+
+        BindingContext = this;
+    }
+
+
+    private void ShowLoader(bool show)
+    {
+        LoaderOverlay.IsVisible = show;
+    }
+    public async void GetMessages()
+    {
+        ShowLoader(true);
+        BusyIndicator.IsRunning = true;
+        AttMonthList = await ((IMessages)new StuMessages()).GetStuEContent();
+        monthList.ItemsSource = AttMonthList;
+         BusyIndicator.IsRunning = false;
+        ShowLoader(false);
+    }
+
+    private async void clickfile(object sender, TappedEventArgs e)
+    {
+        Uri uri = new Uri(e.Parameter.ToString());
+        await Browser.Default.OpenAsync(uri, BrowserLaunchMode.SystemPreferred);
+    }
+}

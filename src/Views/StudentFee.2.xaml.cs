@@ -1,0 +1,53 @@
+using maui_welletia.Models;
+using maui_welletia.Services.Messages;
+using maui_welletia.ViewModel;
+
+namespace maui_welletia.Views;
+
+using maui_welletia.Models;
+using maui_welletia.Services.Messages;
+using System.Collections.Generic;
+
+public partial class StudentFee : ContentPage
+{
+    private List<feesDetails> AttMonthList = new List<feesDetails>();
+
+    public StudentFee()
+    {
+        InitializeComponent();
+        Result();
+    }
+
+    private void ShowLoader(bool show)
+    {
+        LoaderOverlay.IsVisible = show;
+        MainContent.IsEnabled = !show; // disables swipe & clicks
+    }
+
+
+    public async void Result()
+    {
+        ShowLoader(true);
+        BusyIndicator.IsRunning = true;
+        IMessages callapi = new StuMessages();
+        AttMonthList =await callapi.Getfeedetails();
+
+        feelist.ItemsSource = AttMonthList;
+
+        if (AttMonthList.Count > 0)
+        {
+            mthfee.Text = AttMonthList[0].MonthlyFee.ToString();
+            tfee.Text = AttMonthList[0].TransportFee.ToString();
+        }
+        else
+        {
+            mthfee.Text = "0";
+            tfee.Text = "0";
+        }
+
+        BusyIndicator.IsRunning = false;
+
+        ShowLoader(false);
+    }
+
+}

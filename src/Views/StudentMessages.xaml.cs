@@ -1,0 +1,31 @@
+using maui_welletia.Models;
+using maui_welletia.Services.Messages;
+
+namespace maui_welletia.Views;
+
+public partial class StudentMessages : ContentPage
+{
+    List<EMessages> AttMonthList = new();
+    public StudentMessages()
+    {
+        InitializeComponent();
+        GetMessages();
+    }
+
+    void ShowLoader(bool show)
+    {
+        LoaderOverlay.IsVisible = show;
+        MainContent.IsEnabled = !show;
+    }
+
+    public async void GetMessages()
+    {
+
+            ShowLoader(true);
+            BusyIndicator.IsRunning = true; // Show busy indicator
+            AttMonthList = await new StuMessages().GetStuMessages();
+            monthList.ItemsSource = AttMonthList;
+            BusyIndicator.IsRunning = false; // Hide busy indicator
+        ShowLoader(false);
+        }
+}
