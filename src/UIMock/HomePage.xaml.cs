@@ -1,4 +1,5 @@
 using maui_welletia.Models;
+using maui_welletia.Services.HomePage;
 using Microsoft.Maui.Storage;
 using Syncfusion.Maui.PullToRefresh;
 using System;
@@ -10,6 +11,33 @@ namespace UIMock
 {
     public partial class HomePage : ContentPage
     {
+        string appurl = "";
+
+        public HomePage()
+        {
+            InitializeComponent();
+            getuserdetails();
+        }
+
+        private async void getuserdetails()
+        {
+            IUserProfile userProfile = new UserProfile();
+            var profile = await userProfile.GetUserProfile();
+            if (profile == null)
+                return;
+
+            lblName.Text = profile.CandidateName;
+            lblClass.Text = "Class: " + profile.Class + " - " + profile.Section;
+            lblRollNo.Text = "Roll No: " + profile.RollNo;
+            lblFatherName.Text = "Father: " + profile.FatherName;
+
+            if (profile.Appversion != App.AppVersion)
+            {
+                appurl = profile.AppUrl;
+                updateOverlay.IsVisible = true;
+            }
+        }
+
         private async void DownloadApk_Clicked(object sender, EventArgs e)
         {
             updateOverlay.IsVisible = false;
@@ -59,10 +87,10 @@ namespace UIMock
         private void myContent(object sender, TappedEventArgs e)
         {
 
-#if ANDROID
+#if !WINDOWS
             var detailPage = new maui_welletia.Views.StuEcontent();
             Navigation.PushAsync(detailPage);
-#elif WINDOWS
+#else
             var detailPage = new maui_welletia.Views.StuEcontentWeb();
             Navigation.PushAsync(detailPage);
 #endif

@@ -37,7 +37,7 @@ namespace UIMock
             string UserName = Preferences.Get("username", "DefaultValue").ToString();
             string Password = Preferences.Get("password", "DefaultValue").ToString();
             string Roleid = Preferences.Get("roleid", "DefaultValue").ToString();
-            maui_welletia.Models.Global.Login logindata = await _Login.Login(UserName, Password, "NA");
+            UIMock.Models.UserInfo logindata = await _Login.Login(UserName, Password, "NA");
             if (logindata.username != "NA")
             {
                 Session.Registration = UserName;

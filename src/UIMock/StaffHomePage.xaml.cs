@@ -25,13 +25,13 @@ namespace UIMock
         private async Task LoadProfile()
         {
 
-            string AppVersion = "1.2"; // <-- Update this every new release
+            string AppVersion = App.AppVersion;
             try
             {
                 ShowLoader(true);
 
                 var httpClient = new HttpClient();
-                string apiUrl = "https://school.example/api/WelleTiaStudents/StudentsProfile";
+                string apiUrl = maui_welletia.helpers.AppSettings.ApiUrl + "WelleTiaStudents/StudentsProfile";
                 httpClient.BaseAddress = new Uri(apiUrl);
 
                 var login = new
@@ -114,7 +114,7 @@ namespace UIMock
 
                     var content = new StringContent(Newtonsoft.Json.JsonConvert.SerializeObject(loginData), System.Text.Encoding.UTF8, "application/json");
 
-                    var response = await client.PostAsync("https://school.example/api/WelleTiaStudents/getUserClassDetails", content);
+                    var response = await client.PostAsync(maui_welletia.helpers.AppSettings.ApiUrl + "WelleTiaStudents/getUserClassDetails", content);
 
                     if (response.IsSuccessStatusCode)
                     {

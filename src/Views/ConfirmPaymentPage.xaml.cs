@@ -67,7 +67,7 @@ public partial class ConfirmPaymentPage : ContentPage
         };
 
         string rawJson = JsonConvert.SerializeObject(request);
-        var aes = new AesEncryption("AES_KEY_PLACEHOLDER", "AES_SALT_PLACEHOLDER", 10000, 256);
+        var aes = new AesEncryption(AppSettings.AesKey, AppSettings.AesSalt, 10000, 256);
 
         string encryptedPayload = aes.Encrypt(rawJson);
 
@@ -78,7 +78,7 @@ public partial class ConfirmPaymentPage : ContentPage
         var content = new StringContent(finalJson, Encoding.UTF8, "application/json");
 
         var response = await _http.PostAsync(
-            "https://fees.example/api/Students/getFeeAmontPaymentsdetails",
+            AppSettings.ApiUrl + "Students/getFeeAmontPaymentsdetails",
             content
         );
 

@@ -16,8 +16,8 @@ public partial class FeeDashboardPage : ContentPage
         InitializeComponent();
 
         _aes = new AesEncryption(
-            "YOUR_AES_KEY",
-            "YOUR_AES_SALT",
+            AppSettings.AesKey,
+            AppSettings.AesSalt,
             10000,
             256);
 
@@ -50,7 +50,7 @@ public partial class FeeDashboardPage : ContentPage
                     "application/json");
 
                 var apiResponse = await client.PostAsync(
-                    "https://school-portal.example/api/WelleTiaStudents/getFeeSummary",
+                    AppSettings.ApiUrl + "WelleTiaStudents/getFeeSummary",
                     raw);
 
                 string jsonContent =

@@ -1,4 +1,5 @@
 using maui_welletia.Services;
+using StudentItem = maui_welletia.Models.StudentAttendanceItem;
 using Microsoft.Maui.Controls.Shapes;
 
 namespace maui_welletia.Views;

@@ -17,6 +17,14 @@ public partial class MarkAttendancePage : ContentPage
         datePicker.Date = DateTime.Today;
     }
 
+    // The student card template, built by the nested class y in this page's template part.
+    private object LoadDataTemplate() => new y { root = this }.LoadDataTemplate();
+
+    private sealed partial class y
+    {
+        public MarkAttendancePage root;
+    }
+
     private async void OnShowListClicked(object sender, EventArgs e)
     {
         await FetchStudentList();
@@ -28,12 +36,12 @@ public partial class MarkAttendancePage : ContentPage
         {
             ShowLoader(true);
 
-            string dateStr = datePicker.Date.ToString("dd-MM-yyyy");
+            string dateStr = datePicker.Date?.ToString("dd-MM-yyyy");
 
             using var client = new HttpClient();
             var data = new { ClassId = _classId.ToString(), Dob = dateStr };
             var content = new StringContent(JsonConvert.SerializeObject(data), System.Text.Encoding.UTF8, "application/json");
-            var response = await client.PostAsync("https://school-api.example/api/WelleTiaStudents/getStudentListTomarkAtt", content);
+            var response = await client.PostAsync(helpers.AppSettings.ApiUrl + "WelleTiaStudents/getStudentListTomarkAtt", content);
 
             if (response.IsSuccessStatusCode)
             {
@@ -88,7 +96,7 @@ public partial class MarkAttendancePage : ContentPage
         lblPresentCount.Text = present.ToString();
         lblAbsentCount.Text  = absent.ToString();
         lblLeaveCount.Text   = leave.ToString();
-        lblConfirmDate.Text  = datePicker.Date.ToString("dd MMM yyyy");
+        lblConfirmDate.Text  = datePicker.Date?.ToString("dd MMM yyyy");
 
         confirmOverlay.IsVisible = true;
     }
@@ -110,7 +118,7 @@ public partial class MarkAttendancePage : ContentPage
 
             var request = new AttendanceRequest
             {
-                AttDate = datePicker.Date.ToString("dd-MM-yyyy"),
+                AttDate = datePicker.Date?.ToString("dd-MM-yyyy"),
                 AttBy   = Session.Registration ?? "",
                 Class   = _classId.ToString(),
                 Students = _students.Select(s => new StudentAttendanceDto
@@ -128,7 +136,7 @@ public partial class MarkAttendancePage : ContentPage
             var content = new StringContent(jsonBody, System.Text.Encoding.UTF8, "application/json");
 
             var response = await client.PostAsync(
-                "https://school-api.example/api/WelleTiaStudents/MarkStuAttendance", content);
+                helpers.AppSettings.ApiUrl + "WelleTiaStudents/MarkStuAttendance", content);
 
             if (response.IsSuccessStatusCode)
             {

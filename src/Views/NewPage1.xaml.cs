@@ -31,7 +31,7 @@ namespace maui_welletia.Views
                 };
 
                 var res = await _httpClient.PostAsJsonAsync(
-                       $"https://portal.example/api/WelleTiaStudents/InitPayment", 
+                       helpers.AppSettings.ApiUrl + "WelleTiaStudents/InitPayment", 
                     req);
 
                 if (!res.IsSuccessStatusCode)

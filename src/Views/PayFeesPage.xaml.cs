@@ -27,7 +27,7 @@ public partial class PayFeesPage : ContentPage
     public PayFeesPage()
     {
         InitializeComponent();
-        _aes = new AesEncryption("<AES_KEY>", "<AES_SALT>", 10000, 256);
+        _aes = new AesEncryption(AppSettings.AesKey, AppSettings.AesSalt, 10000, 256);
         LoadFeeData();
     }
 
@@ -49,7 +49,7 @@ public partial class PayFeesPage : ContentPage
             var content = new StringContent(wrappedJson, Encoding.UTF8, "application/json");
 
             var response = await http.PostAsync(
-                "https://fees.example/api/WelleTiaStudents/getFeeSummary",
+                AppSettings.ApiUrl + "WelleTiaStudents/getFeeSummary",
                 content
             );
 
@@ -146,8 +146,8 @@ public partial class PayFeesPage : ContentPage
             SchoolId = "1"
         });
         var aes = new AesEncryption(
-                "<AES_KEY>",
-                "<AES_SALT>",
+                AppSettings.AesKey,
+                AppSettings.AesSalt,
                 10000,
                 256);
         var encryptedPayload = aes.Encrypt(payload);
@@ -157,7 +157,7 @@ public partial class PayFeesPage : ContentPage
                 wrappedJson, Encoding.UTF8, "application/json");
 
         var response = await _http.PostAsync(
-                "https://fees.example/api/WelleTiaStudents/getFeeAmontPaymentsdetails",
+                AppSettings.ApiUrl + "WelleTiaStudents/getFeeAmontPaymentsdetails",
                  content);
 
         var encryptedResponse =

@@ -3,9 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
+#if ANDROID
 using Android.Content;
 using Android.Webkit;
 using Android.Widget;
+#endif
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Controls;
 using Application = Microsoft.Maui.Controls.Application;
@@ -35,6 +37,7 @@ public partial class Payment : ContentPage
         _contact = contact;
         _email = email;
         _address = address;
+#if ANDROID
         PaymentWebView.HandlerChanged += (s, e) =>
         {
             var webView = PaymentWebView.Handler?.PlatformView as Android.Webkit.WebView;
@@ -48,6 +51,7 @@ public partial class Payment : ContentPage
                 webView.SetWebViewClient(new MauiUpiWebViewClient());
             }
         };
+#endif
         LoadData();
     }
 
@@ -73,8 +77,8 @@ public partial class Payment : ContentPage
         var json = Newtonsoft.Json.JsonConvert.SerializeObject(payload);
 
         var aes = new helpers.AesEncryption(
-            "YOUR_PASSPHRASE",
-            "YOUR_SALT",
+            helpers.AppSettings.AesKey,
+            helpers.AppSettings.AesSalt,
             10000,
             256);
 
@@ -89,7 +93,7 @@ public partial class Payment : ContentPage
 );
 
         var response = await _http.PostAsync(
-            "https://school.example/api/WelleTiaStudents/getFeeAmontPaymentsdetails",
+            helpers.AppSettings.ApiUrl + "WelleTiaStudents/getFeeAmontPaymentsdetails",
             content);
 
         var responseData = await response.Content.ReadAsStringAsync();
@@ -192,8 +196,8 @@ public partial class Payment : ContentPage
             var json = Newtonsoft.Json.JsonConvert.SerializeObject(payload);
 
             var aes = new helpers.AesEncryption(
-    "YOUR_PASSPHRASE",
-    "YOUR_SALT",
+    helpers.AppSettings.AesKey,
+    helpers.AppSettings.AesSalt,
     10000,
     256);
 
@@ -212,7 +216,7 @@ public partial class Payment : ContentPage
     );
 
             var response = await _http.PostAsync(
-                "https://school.example/api/WelleTiaStudents/IntfeePaynow",
+                helpers.AppSettings.ApiUrl + "WelleTiaStudents/IntfeePaynow",
                 content
             );
 
@@ -320,6 +324,7 @@ public partial class Payment : ContentPage
     {
     }
 
+#if ANDROID
     public class MauiUpiWebViewClient : WebViewClient
     {
         public override bool ShouldOverrideUrlLoading(Android.Webkit.WebView view, IWebResourceRequest request)
@@ -352,4 +357,5 @@ public partial class Payment : ContentPage
             return base.ShouldOverrideUrlLoading(view, request);
         }
     }
+#endif
 }

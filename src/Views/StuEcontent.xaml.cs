@@ -1,6 +1,6 @@
 using maui_welletia.Models;
 using maui_welletia.Services.Messages;
-using maui_welletia.View;
+using maui_welletia.Views;
 using System;
 using System.Net.Http;
 using System.Net.Http.Json;

@@ -1,6 +1,6 @@
 using maui_welletia.Models;
 using maui_welletia.Services.Messages;
-using maui_welletia.ViewModel;
+using maui_welletia.ViewModels;
 
 namespace maui_welletia.Views;
 

@@ -12,7 +12,7 @@ namespace maui_welletia.Services.Attendance
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/AttendanceDetails";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/AttendanceDetails";
             client.BaseAddress = new Uri(url);
 
             // Serialize the request data to JSON  
@@ -37,7 +37,7 @@ namespace maui_welletia.Services.Attendance
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/AttendanceMonths";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/AttendanceMonths";
             client.BaseAddress = new Uri(url);
 
             // Serialize the request data to JSON  

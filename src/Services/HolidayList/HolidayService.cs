@@ -11,7 +11,7 @@ namespace maui_welletia.Services.HolidayList
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/GetSchoolHolidays";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/GetSchoolHolidays";
             client.BaseAddress = new Uri(url);
 
             // Define the API endpoint  

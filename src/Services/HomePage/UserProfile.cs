@@ -14,7 +14,7 @@ namespace maui_welletia.Services.HomePage
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/StudentsProfile";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/StudentsProfile";
             client.BaseAddress = new Uri(url);
             // Serialize the request data to JSON  
             var registerData = new { Z_RegNo = Session.Registration, Class = "" };

@@ -12,7 +12,7 @@ namespace maui_welletia.Services.Messages
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/getAssignmentsEContent";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/getAssignmentsEContent";
             client.BaseAddress = new Uri(url);
 
             // Serialize the request data to JSON  
@@ -37,7 +37,7 @@ namespace maui_welletia.Services.Messages
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/MessageDetails";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/MessageDetails";
             client.BaseAddress = new Uri(url);
 
             // Serialize the request data to JSON  
@@ -62,7 +62,7 @@ namespace maui_welletia.Services.Messages
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/ResultMaster";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/ResultMaster";
             client.BaseAddress = new Uri(url);
 
             // Serialize the request data to JSON  
@@ -87,7 +87,7 @@ namespace maui_welletia.Services.Messages
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/ResultMasterDetails";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/ResultMasterDetails";
             client.BaseAddress = new Uri(url);
 
             // Serialize the request data to JSON  
@@ -112,7 +112,7 @@ namespace maui_welletia.Services.Messages
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/getTransportdetails";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/getTransportdetails";
             client.BaseAddress = new Uri(url);
 
             // Serialize the request data to JSON  
@@ -137,7 +137,7 @@ namespace maui_welletia.Services.Messages
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/getFeePaymentDetails";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/getFeePaymentDetails";
             client.BaseAddress = new Uri(url);
 
             // Serialize the request data to JSON  
@@ -162,7 +162,7 @@ namespace maui_welletia.Services.Messages
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/CADetails";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/CADetails";
             client.BaseAddress = new Uri(url);
 
             // Serialize the request data to JSON  
@@ -187,7 +187,7 @@ namespace maui_welletia.Services.Messages
         {
             // Create an instance of HttpClient  
             HttpClient client = new HttpClient();
-            var url = "https://portal.example/api/WelleTiaStudents/WelleTiaChangePwd";
+            var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/WelleTiaChangePwd";
             client.BaseAddress = new Uri(url);
 
             // Serialize the request data to JSON  

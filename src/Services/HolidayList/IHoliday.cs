@@ -1,0 +1,9 @@
+using maui_welletia.Models;
+
+namespace maui_welletia.Services.HolidayList
+{
+    public interface IHoliday
+    {
+        Task<List<Holidays>> GetHolidays();
+    }
+}

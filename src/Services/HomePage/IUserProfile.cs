@@ -1,0 +1,9 @@
+using UIMock.Models;
+
+namespace maui_welletia.Services.HomePage
+{
+    public interface IUserProfile
+    {
+        Task<StuProfile> GetUserProfile();
+    }
+}

@@ -1,0 +1,12 @@
+namespace UIMock
+{
+    public static class MauiProgram
+    {
+        public static MauiApp CreateMauiApp()
+        {
+            var builder = MauiApp.CreateBuilder();
+            builder.UseMauiApp<App>();
+            return builder.Build();
+        }
+    }
+}

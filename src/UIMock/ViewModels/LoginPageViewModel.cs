@@ -1,0 +1,6 @@
+namespace UIMock
+{
+    public class LoginPageViewModel : BaseViewModel
+    {
+    }
+}
