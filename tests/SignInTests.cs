@@ -1,0 +1,166 @@
+using maui_welletia.Models;
+using maui_welletia.Views;
+using UIMock;
+using UIMock.Services;
+
+public class SignInTests : AppTest
+{
+    [Fact]
+    public void Start_shows_onboarding()
+    {
+        StartApp();
+
+        Assert.IsType<OnboardingPage>(Current);
+        Assert.Contains("Ensure to keep", Screen);
+    }
+
+    [Fact]
+    public async Task Onboarding_lists_slides_and_arrow_opens_sign_in()
+    {
+        StartApp();
+        var model = (OnboardingPageViewModel)Current.BindingContext;
+        Assert.Equal(3, model.OnboardingList.Count);
+
+        await Tap(Descendants(Current).OfType<Frame>().Last());
+
+        await UntilShown<LoginPage>();
+    }
+
+    async Task<LoginPage> SignIn(string username, string password)
+    {
+        StartApp();
+        var login = await Phone.OnMain(() => new LoginPage());
+        await Phone.OnMain(() => Window.Page.Navigation.PushAsync(login));
+        await Type(login, "UserName", username);
+        await Type(login, "password", password);
+        await Click(login, "Log In");
+        return login;
+    }
+
+    [Fact]
+    public async Task Student_signs_in_to_student_home_and_is_saved()
+    {
+        await SignIn("S1001", "pass123");
+
+        await UntilShown<HomePage>();
+        Assert.Equal("S1001", Session.Registration);
+        Assert.Equal("S1001", Preferences.Get("username", ""));
+        Assert.Equal("pass123", Preferences.Get("password", ""));
+        Assert.Equal("5", Preferences.Get("roleid", ""));
+    }
+
+    [Fact]
+    public async Task Staff_signs_in_to_staff_home()
+    {
+        await SignIn("T01", "teach123");
+
+        await UntilShown<StaffHomePage>();
+        Assert.Equal("3", Preferences.Get("roleid", ""));
+    }
+
+    [Fact]
+    public async Task Sign_in_errors()
+    {
+        var login = await SignIn("", " ");
+        Assert.Contains("Username is required", Screen);
+        Assert.Contains("Password is required", Screen);
+
+        await Type(login, "UserName", "S1001");
+        await Type(login, "password", "wrong");
+        await Click(login, "Log In");
+        await Until(() => Screen.Contains("Invalid UserName and Password"));
+        Assert.DoesNotContain("Username is required", Screen);
+        Assert.Same(login, Current);
+    }
+
+    [Fact]
+    public async Task Saved_sign_in_opens_the_saved_role_home()
+    {
+        StartApp("T01", "teach123", "3");
+
+        await UntilShown<StaffHomePage>();
+        Assert.Equal("T01", Session.Registration);
+    }
+
+    [Fact]
+    public async Task Refused_saved_sign_in_asks_to_sign_in_again()
+    {
+        StartApp("S1001", "old-password", "5");
+        var onboarding = Current;
+        await UntilShown<LoginPage>();
+        Assert.Equal("Please Login Again", Named<Label>(onboarding, "lblMessageText").Text);
+    }
+
+    [Fact]
+    public async Task Change_password_updates_it_and_returns_home()
+    {
+        var home = await Open("S1001", () => new HomePage());
+        await Tap(Tile(home, "Change Password"));
+        var page = await UntilShown<ChangePassword>();
+
+        await Type(page, "UserName", "newpass");
+        await Type(page, "password", "newpass");
+        await Click(page, "Update Password");
+
+        await Until(() => Screen.Contains("Password Updated"));
+        Assert.Equal("newpass", Preferences.Get("password", ""));
+        await Click(page, "OK");
+        await UntilShown<HomePage>();
+        Assert.Equal("S1001", (await new LoginService().Login("S1001", "newpass", "NA")).username);
+        Assert.Equal("NA", (await new LoginService().Login("S1001", "pass123", "NA")).username);
+    }
+
+    [Theory]
+    [InlineData("", "", "New password is required", "Please confirm your password")]
+    [InlineData("abc", "abc", "Password must be at least 4 characters", null)]
+    [InlineData("abcd", "abce", null, "Passwords do not match")]
+    public async Task Change_password_checks(string newPassword, string confirm, string newError, string confirmError)
+    {
+        var page = await Open("S1001", () => new ChangePassword());
+        await Type(page, "UserName", newPassword);
+        await Type(page, "password", confirm);
+        await Click(page, "Update Password");
+
+        Assert.Equal(newError != null, Named<Label>(page, "lblNewPasswordError").IsVisible);
+        Assert.Equal(confirmError != null, Named<Label>(page, "lblConfirmPasswordError").IsVisible);
+        if (newError != null) Assert.Contains(newError, Screen);
+        if (confirmError != null) Assert.Contains(confirmError, Screen);
+        Assert.False(Named<Grid>(page, "BusyOverlay").IsVisible);
+        Assert.Equal("NA", (await new LoginService().Login("S1001", confirm, "NA"))?.username ?? "NA");
+    }
+
+    [Fact]
+    public async Task Profile_menu_switches_theme()
+    {
+        var home = await Open("S1001", () => new HomePage());
+        await Tap(Tile(home, "Profile"));
+        Assert.True(Named<Grid>(home, "profileOverlay").IsVisible);
+
+        var themeSwitch = Named<Switch>(home, "themeSwitch");
+        await Phone.OnMain(() => themeSwitch.IsToggled = true);
+        Assert.Equal(AppTheme.Dark, Application.Current.UserAppTheme);
+        await Phone.OnMain(() => themeSwitch.IsToggled = false);
+        Assert.Equal(AppTheme.Light, Application.Current.UserAppTheme);
+    }
+
+    [Fact]
+    public async Task Sign_out_clears_saved_sign_in_and_quits()
+    {
+        StartApp("S1001", "pass123", "5");
+        var home = await UntilShown<HomePage>();
+        var overlay = Named<Grid>(home, "logoutOverlay");
+
+        await Tap(Tile(home, "Logout"));
+        Assert.True(overlay.IsVisible);
+        await Click(home, "Cancel");
+        Assert.False(overlay.IsVisible);
+        await Phone.OnMain(() => home.SendBackButtonPressed());
+        Assert.True(overlay.IsVisible);
+        await Click(home, "Confirm");
+
+        Assert.False(Preferences.ContainsKey("username"));
+        Assert.False(Preferences.ContainsKey("password"));
+        Assert.False(Preferences.ContainsKey("roleid"));
+        Assert.True(Phone.QuitRequested);
+    }
+}
