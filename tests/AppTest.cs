@@ -11,21 +11,34 @@ public abstract class AppTest : IAsyncLifetime
     protected readonly StringWriter Output = new();
     readonly string _preferences = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".json");
 
-    protected virtual string[] PortalArgs => Array.Empty<string>();
-
     public async Task InitializeAsync()
     {
-        Portal = PortalServer.Build(PortalArgs.Concat(new[] { "--urls", "http://127.0.0.1:0" }).ToArray());
-        await Portal.StartAsync();
-        Environment.SetEnvironmentVariable("SCHOOL_API_URL", Portal.Urls.First() + "/api/");
+        await StartPortal();
         Session.Registration = null;
         Console.SetOut(Output);
+    }
+
+    // Starts the portal stand-in, with its own data or with the given changes to it, and points the app at it.
+    protected async Task StartPortal(string from = null, string to = null)
+    {
+        if (Portal != null)
+            await Portal.StopAsync();
+        var data = Path.Combine(AppContext.BaseDirectory, "data.json");
+        if (from != null)
+        {
+            var changed = File.ReadAllText(data).Replace(from, to);
+            File.WriteAllText(data = Path.GetTempFileName(), changed);
+        }
+        Portal = PortalServer.Build(new[] { "--urls", "http://127.0.0.1:0", "--data", data });
+        await Portal.StartAsync();
+        Environment.SetEnvironmentVariable("SCHOOL_API_URL", Portal.Urls.First() + "/api/");
     }
 
     public async Task DisposeAsync()
     {
         await Portal.StopAsync();
         File.Delete(_preferences);
+        Assert.DoesNotContain("crash:", Output.ToString());
     }
 
     protected Page Current => Phone.CurrentPage(Window);
@@ -97,12 +110,12 @@ public abstract class AppTest : IAsyncLifetime
         new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>().SelectMany(Descendants));
 
     // The view a collection shows for one of its rows.
-    protected static View Row(CollectionView list, object item)
+    protected static Task<View> Row(CollectionView list, object item) => Phone.OnMain(() =>
     {
         var view = (View)list.ItemTemplate.CreateContent();
         view.BindingContext = item;
         return view;
-    }
+    });
 
     protected static List<T> Rows<T>(CollectionView list) => ((IEnumerable<T>)list.ItemsSource)?.ToList();
 }
