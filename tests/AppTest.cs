@@ -79,6 +79,9 @@ public abstract class AppTest : IAsyncLifetime
         return (T)Current;
     }
 
+    // Waits until the page's loading overlay, which also disables its content, is gone.
+    protected static Task Loaded(Page page) => Until(() => !Named<Grid>(page, "LoaderOverlay").IsVisible);
+
     protected static T Named<T>(Element page, string name) where T : class =>
         page.FindByName<T>(name) ?? (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(page);
 

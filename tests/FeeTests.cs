@@ -1,0 +1,146 @@
+using System.Security.Cryptography;
+using System.Text;
+using maui_welletia.helpers;
+using maui_welletia.Views;
+using UIMock;
+
+public class FeeTests : AppTest
+{
+    async Task<FeeDashboardPage> Dashboard()
+    {
+        await Tap(Tile(await Open("S1001", () => new HomePage()), "Fees"));
+        var page = await UntilShown<FeeDashboardPage>();
+        await Loaded(page);
+        return page;
+    }
+
+    [Fact]
+    public async Task Fee_dashboard_shows_totals_from_the_installments()
+    {
+        var page = await Dashboard();
+
+        await Until(() => Named<Label>(page, "lblTotalFee").Text == "₹ 25,200");
+        Assert.Equal("₹ 12,800", Named<Label>(page, "lblTotalDue").Text);
+        Assert.Equal("12,300", Named<Label>(page, "lblPaidFee").Text);
+    }
+
+    [Fact]
+    public async Task Fee_receipts_list_payments_with_the_monthly_fees()
+    {
+        await Click(await Dashboard(), "Fee Receipt");
+        var page = await UntilShown<StudentFee>();
+
+        await Until(() => Named<CollectionView>(page, "feelist").ItemsSource != null);
+        Assert.Equal(new[] { "R-1041", "R-1187" }, Rows<maui_welletia.Models.feesDetails>(Named<CollectionView>(page, "feelist")).Select(r => r.ReceiptNo));
+        Assert.Equal("1500", Named<Label>(page, "mthfee").Text);
+        Assert.Equal("600", Named<Label>(page, "tfee").Text);
+    }
+
+    static Task Tick(View row, bool ticked) =>
+        Phone.OnMain(() => Descendants(row).OfType<CheckBox>().Single().IsChecked = ticked);
+
+    [Fact]
+    public async Task Paying_fees_goes_from_installments_to_the_gateway_and_back()
+    {
+        await Click(await Dashboard(), "Pay Fees");
+        var pay = await UntilShown<PayFeesPage>();
+        var list = Named<CollectionView>(pay, "installmentList");
+        await Until(() => list.ItemsSource != null);
+        await Loaded(pay);
+        var installments = Rows<PayFeesPage.FeeInstallment>(list);
+        Assert.Equal(new[] { "Apr-Jun", "Jul-Sep", "Oct-Dec", "Jan-Mar" }, installments.Select(i => i.MTH));
+        Assert.Equal(new[] { "Green", "Green", "Red", "Green" }, installments.Select(i => i.Color));
+        Assert.Equal("2026-27", Named<Label>(pay, "session").Text);
+        var payNow = Named<Button>(pay, "btnPayNow");
+        var rows = new List<View>();
+        foreach (var installment in installments)
+            rows.Add(await Row(list, installment));
+        Assert.False(payNow.IsEnabled);
+
+        await Tick(rows[2], true);
+        await Until(() => Named<Label>(pay, "lblDueFee").Text == "₹ 6500");
+        await Loaded(pay);
+        Assert.True(payNow.IsEnabled);
+        await Tick(rows[2], false);
+        Assert.Equal("₹ 0", Named<Label>(pay, "lblDueFee").Text);
+        Assert.False(payNow.IsEnabled);
+        await Tick(rows[3], true);
+        await Tick(rows[2], true);
+        await Until(() => Named<Label>(pay, "lblDueFee").Text == "₹ 12800");
+        await Loaded(pay);
+
+        await Click(pay, "Pay Now");
+        var confirm = await UntilShown<ConfirmPaymentPage>();
+        await Until(() => Named<Button>(confirm, "btnProceedPay").IsEnabled);
+        await Loaded(confirm);
+        Assert.Equal("₹ 12800", Named<Entry>(confirm, "txtTotalFee").Text);
+        Assert.Equal("Aarav Sharma", Named<Entry>(confirm, "txtCandidateName").Text);
+        Assert.Equal("aarav@example.com", Named<Entry>(confirm, "txtEmail").Text);
+        Assert.Equal("9876543210", Named<Entry>(confirm, "txtContact").Text);
+
+        await Click(confirm, "Proceed to Payment");
+        var payment = await UntilShown<Payment>();
+        var web = Named<WebView>(payment, "PaymentWebView");
+        await Until(() => web.Source is HtmlWebViewSource);
+        var form = ((HtmlWebViewSource)web.Source).Html;
+        Assert.Contains($"action='{Portal.Urls.First()}/gateway'", form);
+        Assert.Contains("name='clientCode' value='SCHOOL01'", form);
+        var gateway = await new HttpClient().PostAsync(Portal.Urls.First() + "/gateway", new FormUrlEncodedContent(new Dictionary<string, string> { ["encData"] = "x" }));
+        Assert.Contains("Payment not completed", await gateway.Content.ReadAsStringAsync());
+
+        // The gateway saying paid: it sends the web view to the success address.
+        await Phone.OnMain(() => ((IWebViewController)web).SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "welletia://payment-success?txn=TXN1001")));
+        await UntilShown<FeeDashboardPage>();
+    }
+
+    [Theory]
+    [InlineData("txtCandidateName", " ", "lblNameError")]
+    [InlineData("txtEmail", "aarav.example.com", "lblEmailError")]
+    [InlineData("txtContact", "98765", "lblContactError")]
+    [InlineData("txtContact", "98765abcde", "lblContactError")]
+    public async Task Confirm_payment_checks(string entry, string text, string error)
+    {
+        var confirm = await Open("S1001", () => new ConfirmPaymentPage("559", "2026-27"));
+        var proceed = Named<Button>(confirm, "btnProceedPay");
+        await Until(() => proceed.IsEnabled);
+        await Loaded(confirm);
+
+        await Type(confirm, entry, text);
+
+        Assert.True(Named<Label>(confirm, error).IsVisible);
+        Assert.False(proceed.IsEnabled);
+        Assert.Single(new[] { "lblNameError", "lblEmailError", "lblContactError" }, name => Named<Label>(confirm, name).IsVisible);
+    }
+
+    [Fact]
+    public async Task Test_payment_page_starts_a_payment_and_success_opens_sign_in()
+    {
+        var page = await Open("S1001", () => new NewPage1());
+        var web = Named<WebView>(page, "PaymentWebView");
+        await Until(() => web.Source is HtmlWebViewSource);
+        Assert.Contains($"action='{Portal.Urls.First()}/gateway'", ((HtmlWebViewSource)web.Source).Html);
+
+        await Phone.OnMain(() => ((IWebViewController)web).SendNavigating(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, "welletia://payment-success")));
+        await UntilShown<LoginPage>();
+    }
+
+    // The fee pages' AES text as the protocol writes it, with the time it says it was sent.
+    static string EncryptSentAt(DateTime sent, string text, string key = AppSettings.AesKey)
+    {
+        using var derive = new Rfc2898DeriveBytes(key, Encoding.UTF8.GetBytes(AppSettings.AesSalt), 10000, HashAlgorithmName.SHA1);
+        using var aes = Aes.Create();
+        aes.Key = derive.GetBytes(32);
+        return Convert.ToBase64String(aes.EncryptCbc(Encoding.UTF8.GetBytes(sent.ToString("o") + "|" + text), derive.GetBytes(16)));
+    }
+
+    [Fact]
+    public void Aes_text_is_refused_when_old_or_under_another_key()
+    {
+        var aes = new AesEncryption(AppSettings.AesKey, AppSettings.AesSalt);
+
+        Assert.Equal("{\"StudentNo\":\"S1001\"}", aes.Decrypt(EncryptSentAt(DateTime.UtcNow.AddMinutes(-4), "{\"StudentNo\":\"S1001\"}")));
+        var expired = Assert.Throws<System.Security.SecurityException>(() => aes.Decrypt(EncryptSentAt(DateTime.UtcNow.AddMinutes(-6), "{}")));
+        Assert.Equal("Token expired", expired.Message);
+        Assert.ThrowsAny<CryptographicException>(() => aes.Decrypt(EncryptSentAt(DateTime.UtcNow, "{}", "another key")));
+    }
+}
