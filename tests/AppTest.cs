@@ -83,7 +83,7 @@ public abstract class AppTest : IAsyncLifetime
     protected static Task Loaded(Page page) => Until(() => !Named<Grid>(page, "LoaderOverlay").IsVisible);
 
     protected static T Named<T>(Element page, string name) where T : class =>
-        page.FindByName<T>(name) ?? (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(page);
+        (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(page);
 
     // A user's tap: raises the first tap recogniser on the view, as the platform does.
     protected static Task Tap(View view) => Phone.OnMain(() =>
