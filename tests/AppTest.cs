@@ -85,40 +85,10 @@ public abstract class AppTest : IAsyncLifetime
     protected static T Named<T>(Element page, string name) where T : class =>
         (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)!.GetValue(page);
 
-    // A user's tap: raises the first tap recogniser on the view, as the platform does.
-    protected static Task Tap(View view) => Phone.OnMain(() =>
-    {
-        var tap = view.GestureRecognizers.OfType<TapGestureRecognizer>().First();
-        typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.NonPublic | BindingFlags.Instance)!
-            .Invoke(tap, new object[] { view, null });
-    });
+    // A user's touch on what shows this text, and typing into a field, through the phone stand-in.
+    protected Task Tap(string text, int index = 0) => Phone.Tap(Window, text, index);
 
-    protected static Task Click(Element page, string text) =>
-        Phone.OnMain(() => Descendants(page).OfType<Button>().Last(b => b.Text == text).SendClicked());
-
-    protected static Task Type(Element page, string entry, string text) =>
-        Phone.OnMain(() => Named<Entry>(page, entry).Text = text);
-
-    // The tappable view that holds a label with this text.
-    protected static View Tile(Element root, string text)
-    {
-        var label = Descendants(root).OfType<Label>().First(l => l.Text == text);
-        Element element = label;
-        while (element is not View { GestureRecognizers.Count: > 0 })
-            element = element.Parent;
-        return (View)element;
-    }
-
-    protected static IEnumerable<Element> Descendants(Element root) =>
-        new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>().SelectMany(Descendants));
-
-    // The view a collection shows for one of its rows.
-    protected static Task<View> Row(CollectionView list, object item) => Phone.OnMain(() =>
-    {
-        var view = (View)list.ItemTemplate.CreateContent();
-        view.BindingContext = item;
-        return view;
-    });
+    protected Task Type(string field, string text) => Phone.Type(Window, field, text);
 
     protected static List<T> Rows<T>(CollectionView list) => ((IEnumerable<T>)list.ItemsSource)?.ToList();
 }

@@ -8,7 +8,8 @@ public class FeeTests : AppTest
 {
     async Task<FeeDashboardPage> Dashboard()
     {
-        await Tap(Tile(await Open("S1001", () => new HomePage()), "Fees"));
+        await Open("S1001", () => new HomePage());
+        await Tap("Fees");
         var page = await UntilShown<FeeDashboardPage>();
         await Loaded(page);
         return page;
@@ -27,7 +28,8 @@ public class FeeTests : AppTest
     [Fact]
     public async Task Fee_receipts_list_payments_with_the_monthly_fees()
     {
-        await Click(await Dashboard(), "Fee Receipt");
+        await Dashboard();
+        await Tap("Fee Receipt");
         var page = await UntilShown<StudentFee>();
 
         await Until(() => Named<CollectionView>(page, "feelist").ItemsSource != null);
@@ -36,13 +38,11 @@ public class FeeTests : AppTest
         Assert.Equal("600", Named<Label>(page, "tfee").Text);
     }
 
-    static Task Tick(View row, bool ticked) =>
-        Phone.OnMain(() => Descendants(row).OfType<CheckBox>().Single().IsChecked = ticked);
-
     [Fact]
     public async Task Paying_fees_goes_from_installments_to_the_gateway_and_back()
     {
-        await Click(await Dashboard(), "Pay Fees");
+        await Dashboard();
+        await Tap("Pay Fees");
         var pay = await UntilShown<PayFeesPage>();
         var list = Named<CollectionView>(pay, "installmentList");
         await Until(() => list.ItemsSource != null);
@@ -52,24 +52,21 @@ public class FeeTests : AppTest
         Assert.Equal(new[] { "Green", "Green", "Red", "Green" }, installments.Select(i => i.Color));
         Assert.Equal("2026-27", Named<Label>(pay, "session").Text);
         var payNow = Named<Button>(pay, "btnPayNow");
-        var rows = new List<View>();
-        foreach (var installment in installments)
-            rows.Add(await Row(list, installment));
         Assert.False(payNow.IsEnabled);
 
-        await Tick(rows[2], true);
+        await Tap("Oct-Dec");
         await Until(() => Named<Label>(pay, "lblDueFee").Text == "₹ 6500");
         await Loaded(pay);
         Assert.True(payNow.IsEnabled);
-        await Tick(rows[2], false);
+        await Tap("Oct-Dec");
         Assert.Equal("₹ 0", Named<Label>(pay, "lblDueFee").Text);
         Assert.False(payNow.IsEnabled);
-        await Tick(rows[3], true);
-        await Tick(rows[2], true);
+        await Tap("Jan-Mar");
+        await Tap("Oct-Dec");
         await Until(() => Named<Label>(pay, "lblDueFee").Text == "₹ 12800");
         await Loaded(pay);
 
-        await Click(pay, "Pay Now");
+        await Tap("Pay Now");
         var confirm = await UntilShown<ConfirmPaymentPage>();
         await Until(() => Named<Button>(confirm, "btnProceedPay").IsEnabled);
         await Loaded(confirm);
@@ -78,7 +75,7 @@ public class FeeTests : AppTest
         Assert.Equal("aarav@example.com", Named<Entry>(confirm, "txtEmail").Text);
         Assert.Equal("9876543210", Named<Entry>(confirm, "txtContact").Text);
 
-        await Click(confirm, "Proceed to Payment");
+        await Tap("Proceed to Payment");
         var payment = await UntilShown<Payment>();
         var web = Named<WebView>(payment, "PaymentWebView");
         await Until(() => web.Source is HtmlWebViewSource);
@@ -94,18 +91,18 @@ public class FeeTests : AppTest
     }
 
     [Theory]
-    [InlineData("txtCandidateName", " ", "lblNameError")]
-    [InlineData("txtEmail", "aarav.example.com", "lblEmailError")]
-    [InlineData("txtContact", "98765", "lblContactError")]
-    [InlineData("txtContact", "98765abcde", "lblContactError")]
-    public async Task Confirm_payment_checks(string entry, string text, string error)
+    [InlineData("Candidate Name *", " ", "lblNameError")]
+    [InlineData("Email *", "aarav.example.com", "lblEmailError")]
+    [InlineData("Contact No *", "98765", "lblContactError")]
+    [InlineData("Contact No *", "98765abcde", "lblContactError")]
+    public async Task Confirm_payment_checks(string field, string text, string error)
     {
         var confirm = await Open("S1001", () => new ConfirmPaymentPage("559", "2026-27"));
         var proceed = Named<Button>(confirm, "btnProceedPay");
         await Until(() => proceed.IsEnabled);
         await Loaded(confirm);
 
-        await Type(confirm, entry, text);
+        await Type(field, text);
 
         Assert.True(Named<Label>(confirm, error).IsVisible);
         Assert.False(proceed.IsEnabled);

@@ -18,10 +18,9 @@ public class SignInTests : AppTest
     public async Task Onboarding_lists_slides_and_arrow_opens_sign_in()
     {
         StartApp();
-        var model = (OnboardingPageViewModel)Current.BindingContext;
-        Assert.Equal(3, model.OnboardingList.Count);
+        Assert.Equal(3, ((OnboardingPageViewModel)Current.BindingContext).OnboardingList.Count);
 
-        await Tap(Descendants(Current).OfType<Frame>().Last());
+        await Tap("(icon f176)");
 
         await UntilShown<LoginPage>();
     }
@@ -29,12 +28,11 @@ public class SignInTests : AppTest
     async Task<LoginPage> SignIn(string username, string password)
     {
         StartApp();
-        var login = await Phone.OnMain(() => new LoginPage());
-        await Phone.OnMain(() => Window.Page.Navigation.PushAsync(login));
-        await Type(login, "UserName", username);
-        await Type(login, "password", password);
-        await Click(login, "Log In");
-        return login;
+        await Phone.OnMain(() => Window.Page.Navigation.PushAsync(new LoginPage()));
+        await Type("Enter username", username);
+        await Type("Enter password", password);
+        await Tap("Log In");
+        return (LoginPage)Current;
     }
 
     [Fact]
@@ -64,13 +62,15 @@ public class SignInTests : AppTest
         var login = await SignIn("", " ");
         Assert.Contains("Username is required", Screen);
         Assert.Contains("Password is required", Screen);
+        Assert.False(Named<Grid>(login, "BusyOverlay").IsVisible);
 
-        await Type(login, "UserName", "S1001");
-        await Type(login, "password", "wrong");
-        await Click(login, "Log In");
+        await Type("Enter username", "S1001");
+        await Type("Enter password", "wrong");
+        await Tap("Log In");
         await Until(() => Screen.Contains("Invalid UserName and Password"));
         Assert.DoesNotContain("Username is required", Screen);
         Assert.Same(login, Current);
+        Assert.False(Preferences.ContainsKey("username"));
     }
 
     [Fact]
@@ -87,6 +87,7 @@ public class SignInTests : AppTest
     {
         StartApp("S1001", "old-password", "5");
         var onboarding = Current;
+
         await UntilShown<LoginPage>();
         Assert.Equal("Please Login Again", Named<Label>(onboarding, "lblMessageText").Text);
     }
@@ -94,17 +95,17 @@ public class SignInTests : AppTest
     [Fact]
     public async Task Change_password_updates_it_and_returns_home()
     {
-        var home = await Open("S1001", () => new HomePage());
-        await Tap(Tile(home, "Change Password"));
-        var page = await UntilShown<ChangePassword>();
+        await Open("S1001", () => new HomePage());
+        await Tap("Change Password");
+        await UntilShown<ChangePassword>();
 
-        await Type(page, "UserName", "newpass");
-        await Type(page, "password", "newpass");
-        await Click(page, "Update Password");
+        await Type("Enter new password", "newpass");
+        await Type("Confirm password", "newpass");
+        await Tap("Update Password");
 
         await Until(() => Screen.Contains("Password Updated"));
         Assert.Equal("newpass", Preferences.Get("password", ""));
-        await Click(page, "OK");
+        await Tap("OK");
         await UntilShown<HomePage>();
         Assert.Equal("S1001", (await new LoginService().Login("S1001", "newpass", "NA")).username);
         Assert.Equal("NA", (await new LoginService().Login("S1001", "pass123", "NA")).username);
@@ -117,29 +118,28 @@ public class SignInTests : AppTest
     public async Task Change_password_checks(string newPassword, string confirm, string newError, string confirmError)
     {
         var page = await Open("S1001", () => new ChangePassword());
-        await Type(page, "UserName", newPassword);
-        await Type(page, "password", confirm);
-        await Click(page, "Update Password");
+        await Type("Enter new password", newPassword);
+        await Type("Confirm password", confirm);
+        await Tap("Update Password");
 
         Assert.Equal(newError != null, Named<Label>(page, "lblNewPasswordError").IsVisible);
         Assert.Equal(confirmError != null, Named<Label>(page, "lblConfirmPasswordError").IsVisible);
         if (newError != null) Assert.Contains(newError, Screen);
         if (confirmError != null) Assert.Contains(confirmError, Screen);
         Assert.False(Named<Grid>(page, "BusyOverlay").IsVisible);
-        Assert.Equal("NA", (await new LoginService().Login("S1001", confirm, "NA"))?.username ?? "NA");
+        Assert.Equal("S1001", (await new LoginService().Login("S1001", "pass123", "NA")).username);
     }
 
     [Fact]
     public async Task Profile_menu_switches_theme()
     {
-        var home = await Open("S1001", () => new HomePage());
-        await Tap(Tile(home, "Profile"));
-        Assert.True(Named<Grid>(home, "profileOverlay").IsVisible);
+        await Open("S1001", () => new HomePage());
+        await Tap("Profile");
+        Assert.Contains("Dark Mode", Screen);
 
-        var themeSwitch = Named<Switch>(home, "themeSwitch");
-        await Phone.OnMain(() => themeSwitch.IsToggled = true);
+        await Tap("Dark Mode");
         Assert.Equal(AppTheme.Dark, Application.Current.UserAppTheme);
-        await Phone.OnMain(() => themeSwitch.IsToggled = false);
+        await Tap("Dark Mode");
         Assert.Equal(AppTheme.Light, Application.Current.UserAppTheme);
     }
 
@@ -150,13 +150,13 @@ public class SignInTests : AppTest
         var home = await UntilShown<HomePage>();
         var overlay = Named<Grid>(home, "logoutOverlay");
 
-        await Tap(Tile(home, "Logout"));
+        await Tap("Logout");
         Assert.True(overlay.IsVisible);
-        await Click(home, "Cancel");
+        await Tap("Cancel");
         Assert.False(overlay.IsVisible);
-        await Phone.OnMain(() => home.SendBackButtonPressed());
+        await Phone.Back(Window);
         Assert.True(overlay.IsVisible);
-        await Click(home, "Confirm");
+        await Tap("Confirm");
 
         Assert.False(Preferences.ContainsKey("username"));
         Assert.False(Preferences.ContainsKey("password"));

@@ -12,10 +12,10 @@ public class StaffTests : AppTest
         return home;
     }
 
-    async Task<MarkAttendancePage> MarkAttendance(StaffHomePage home, StaffClassDetail schoolClass)
+    async Task<MarkAttendancePage> MarkAttendance(string schoolClass)
     {
-        await Tap(await Row(Named<CollectionView>(home, "classesCollection"), schoolClass));
-        await Tap(Tile(home, "Mark Attendance"));
+        await Tap(schoolClass);
+        await Tap("Mark Attendance");
         return await UntilShown<MarkAttendancePage>();
     }
 
@@ -29,47 +29,47 @@ public class StaffTests : AppTest
         Assert.All(classes, c => Assert.Equal("#EF4444", c.StatusDotColor));
         Assert.False(Named<Grid>(home, "updateOverlay").IsVisible);
 
-        await Tap(await Row(Named<CollectionView>(home, "classesCollection"), classes[1]));
+        await Tap("Class 6");
         Assert.True(Named<Grid>(home, "classMenuOverlay").IsVisible);
         Assert.Equal("Class 6", Named<Label>(home, "lblMenuClassName").Text);
         Assert.Equal("Section: B", Named<Label>(home, "lblMenuSection").Text);
 
-        var page = await MarkAttendance(home, classes[1]);
+        var page = await MarkAttendance("Class 6");
         Assert.Equal("Class 6", Named<Label>(page, "lblClassName").Text);
     }
 
     [Fact]
     public async Task Marking_attendance_saves_the_codes_and_marks_the_class()
     {
-        var home = await StaffHome();
-        var page = await MarkAttendance(home, Rows<StaffClassDetail>(Named<CollectionView>(home, "classesCollection"))[0]);
+        await StaffHome();
+        var page = await MarkAttendance("Class 5");
         var list = Named<CollectionView>(page, "studentList");
 
-        await Click(page, "Show List");
+        await Tap("Show List");
         await Until(() => list.ItemsSource != null);
         await Loaded(page);
         var students = Rows<StudentAttendanceItem>(list);
         Assert.Equal(new[] { "Aarav Sharma", "Diya Patel", "Kabir Singh" }, students.Select(s => s.CandidateName));
         Assert.Equal("3 student(s) found", Named<Label>(page, "lblStudentCount").Text);
 
-        await Tap(Tile(await Row(list, students[1]), "A"));
-        await Tap(Tile(await Row(list, students[2]), "L"));
+        await Tap("A", 1);
+        await Tap("L", 2);
         Assert.Equal("PAL", string.Concat(students.Select(s => s.AttCode)));
 
-        await Click(page, "Save Attendance");
+        await Tap("Save Attendance");
         Assert.True(Named<Grid>(page, "confirmOverlay").IsVisible);
         Assert.Equal(new[] { "1", "1", "1" }, new[] { "lblPresentCount", "lblAbsentCount", "lblLeaveCount" }.Select(n => Named<Label>(page, n).Text));
         Assert.Equal(DateTime.Today.ToString("dd MMM yyyy"), Named<Label>(page, "lblConfirmDate").Text);
-        await Click(page, "Cancel");
+        await Tap("Cancel");
         Assert.False(Named<Grid>(page, "confirmOverlay").IsVisible);
 
-        await Click(page, "Save Attendance");
-        await Click(page, "Confirm");
+        await Tap("Save Attendance");
+        await Tap("Confirm");
         await Until(() => Named<Label>(page, "lblMessageText").Text == "Attendance saved successfully.");
         await Loaded(page);
 
         await Phone.OnMain(() => list.ItemsSource = null);
-        await Click(page, "Show List");
+        await Tap("Show List");
         await Until(() => list.ItemsSource != null);
         Assert.Equal("PAL", string.Concat(Rows<StudentAttendanceItem>(list).Select(s => s.AttCode)));
 

@@ -37,7 +37,7 @@ public class StudentHomeTests : AppTest
         var overlay = Named<Grid>(home, "updateOverlay");
         await Until(() => overlay.IsVisible);
 
-        await Click(home, "Download");
+        await Tap("Download");
 
         await Until(() => Output.ToString().Contains("open " + Portal.Urls.First() + "/downloads/school-app.apk"));
         Assert.False(overlay.IsVisible);
@@ -46,7 +46,8 @@ public class StudentHomeTests : AppTest
     [Fact]
     public async Task Holidays_tile_lists_holidays_by_date()
     {
-        await Tap(Tile(await Home(), "Holidays"));
+        await Home();
+        await Tap("Holidays");
 
         var page = await UntilShown<holidaysList>();
         await Until(() => ((holidayViewModel)page.BindingContext).HolidayList != null);
@@ -56,7 +57,8 @@ public class StudentHomeTests : AppTest
     [Fact]
     public async Task Attendance_tile_lists_months_and_a_month_opens_its_days()
     {
-        await Tap(Tile(await Home(), "Attendance"));
+        await Home();
+        await Tap("Attendance");
         var page = await UntilShown<StudentAttendance>();
         var months = await Shown<AttMonths>(page, "monthList");
 
@@ -64,7 +66,7 @@ public class StudentHomeTests : AppTest
         Assert.Equal("56 %", Named<Label>(page, "attp").Text);
         Assert.Equal(new[] { "3", "2" }, months.Select(m => m.Present));
 
-        await Tap(await Row(Named<CollectionView>(page, "monthList"), months[1]));
+        await Tap("November 2026");
         var days = await Shown<AttDetails>(await UntilShown<StuAttDetails>(), "monthList");
         Assert.Equal("PLPAA", string.Concat(days.Select(d => d.Attendance)));
         Assert.Equal("November 2026", Named<Label>(Current, "attp").Text);
@@ -73,7 +75,8 @@ public class StudentHomeTests : AppTest
     [Fact]
     public async Task Messages_tile_lists_the_class_messages()
     {
-        await Tap(Tile(await Home(), "Messages"));
+        await Home();
+        await Tap("Messages");
 
         var messages = await Shown<EMessages>(await UntilShown<StudentMessages>(), "monthList");
         Assert.Equal(2, messages.Count);
@@ -83,14 +86,14 @@ public class StudentHomeTests : AppTest
     [Fact]
     public async Task EContent_tile_lists_content_and_a_link_opens()
     {
-        await Tap(Tile(await Home(), "E-Content"));
+        await Home();
+        await Tap("E-Content");
         var page = await UntilShown<StuEcontent>();
         var content = await Shown<Econtent>(page, "monthList");
         Assert.Equal(new[] { "True", "True", "False" }, content.Select(c => c.DisplayFile));
         Assert.Equal(new[] { "True", "False", "True" }, content.Select(c => c.DisplayVideo));
 
-        var card = await Row(Named<CollectionView>(page, "monthList"), content[0]);
-        await Tap(Descendants(card).OfType<Button>().First(b => b.IsVisible));
+        await Tap("\uF08E");
 
         await Until(() => Output.ToString().Contains("open " + Portal.Urls.First() + "/files/fractions.pdf"));
     }
@@ -98,12 +101,13 @@ public class StudentHomeTests : AppTest
     [Fact]
     public async Task Results_tile_lists_exams_and_one_opens_its_sheet()
     {
-        await Tap(Tile(await Home(), "Results"));
+        await Home();
+        await Tap("Results");
         var page = await UntilShown<ResultMaster>();
         var exams = await Shown<EResult>(page, "monthList");
         Assert.Equal(new[] { "Half Yearly Examination", "First Term Test" }, exams.Select(e => e.Details));
 
-        await Tap(await Row(Named<CollectionView>(page, "monthList"), exams[0]));
+        await Tap("Half Yearly Examination");
         var sheet = Named<WebView>(await UntilShown<ResultView>(), "view");
         await Until(() => sheet.Source is HtmlWebViewSource);
         var html = ((HtmlWebViewSource)sheet.Source).Html;
@@ -115,7 +119,8 @@ public class StudentHomeTests : AppTest
     [Fact]
     public async Task Test_marks_tile_lists_marks_coloured_by_percentage()
     {
-        await Tap(Tile(await Home(), "Test Marks"));
+        await Home();
+        await Tap("Test Marks");
 
         var marks = await Shown<TestDetails>(await UntilShown<TestMarks>(), "feelist");
         Assert.Equal(new[] { "#22C55E", "#EF4444", "#F59E0B" }, marks.Select(m => m.Color));
@@ -124,7 +129,8 @@ public class StudentHomeTests : AppTest
     [Fact]
     public async Task Transport_tile_shows_the_route()
     {
-        await Tap(Tile(await Home(), "Transport"));
+        await Home();
+        await Tap("Transport");
 
         var routes = await Shown<TransportDetails>(await UntilShown<StuTransport>(), "transportList");
         Assert.Equal("Ramesh Kumar", Assert.Single(routes).DriveName);
@@ -133,14 +139,14 @@ public class StudentHomeTests : AppTest
     [Fact]
     public async Task Empty_lists_show_the_empty_view()
     {
-        var home = await Home("S1002");
-        await Tap(Tile(home, "Transport"));
+        await Home("S1002");
+        await Tap("Transport");
         var page = await UntilShown<StuTransport>();
         Assert.Empty(await Shown<TransportDetails>(page, "transportList"));
         Assert.NotNull(Named<CollectionView>(page, "transportList").EmptyView);
 
         await Phone.OnMain(() => Window.Page.Navigation.PopAsync());
-        await Tap(Tile(home, "Test Marks"));
+        await Tap("Test Marks");
         Assert.Empty(await Shown<TestDetails>(await UntilShown<TestMarks>(), "feelist"));
     }
 }

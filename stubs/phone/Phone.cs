@@ -2,6 +2,7 @@
 // SecureStorage, Launcher, Browser, quitting), the start of the app, and a text dump of the screen.
 using System.Collections.Concurrent;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.Json;
 using Microsoft.Maui.Dispatching;
@@ -58,26 +59,102 @@ public static class Phone
     {
         var page = CurrentPage(window);
         var screen = new StringBuilder($"[{page.Title}]\n");
-        Collect(page, screen);
+        foreach (var text in Visible(page).Select(Text).Where(t => !string.IsNullOrWhiteSpace(t)))
+            screen.AppendLine(text);
         return screen.ToString();
     }
 
-    static void Collect(Element element, StringBuilder screen)
+    static string Text(Element element) => element switch
+    {
+        Label { Text: [>= '\uE000' and <= '\uF8FF'] } icon => $"(icon {(int)icon.Text[0]:x})",
+        Label label => label.Text,
+        Entry entry => $"<{entry.Text ?? entry.Placeholder}>",
+        Button button => $"({button.Text})",
+        CheckBox box => box.IsChecked ? "[x]" : "[ ]",
+        Switch toggle => toggle.IsToggled ? "[on]" : "[off]",
+        _ => null
+    };
+
+    // The rows' views of each list, made once for each row as the platform makes them.
+    static readonly ConditionalWeakTable<object, View> Rows = new();
+
+    // What the screen shows: the visible elements, lists with their rows or their empty view.
+    public static IEnumerable<Element> Visible(Element element)
     {
         if (element is VisualElement { IsVisible: false })
-            return;
-        var text = element switch
+            yield break;
+        yield return element;
+        var children = ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>();
+        if (element is ItemsView { ItemTemplate: not null } list)
         {
-            Label label => label.Text,
-            Entry entry => $"<{entry.Text ?? entry.Placeholder}>",
-            Button button => $"({button.Text})",
-            _ => null
-        };
-        if (!string.IsNullOrWhiteSpace(text))
-            screen.AppendLine(text);
-        foreach (var child in ((IVisualTreeElement)element).GetVisualChildren().OfType<Element>())
-            Collect(child, screen);
+            var items = list.ItemsSource?.Cast<object>().ToList() ?? new();
+            children = items.Count > 0
+                ? items.Select(item => Rows.GetValue(item, _ => (View)list.ItemTemplate.CreateContent()).WithContext(item))
+                : list.EmptyView is View empty ? new[] { empty } : new[] { new Label { Text = list.EmptyView?.ToString() } };
+        }
+        foreach (var descendant in children.SelectMany(Visible))
+            yield return descendant;
     }
+
+    static View WithContext(this View view, object item)
+    {
+        view.BindingContext = item;
+        return view;
+    }
+
+    // A touch on the element that shows this text: a button is clicked, else the nearest tap
+    // recogniser, check box or switch around the text is raised, ticked or flipped.
+    public static Task Tap(Window window, string text, int index = 0) => OnMain(() =>
+    {
+        var element = Visible(CurrentPage(window)).Where(e => Text(e) == text || (e as Button)?.Text == text).ElementAt(index);
+        if (element is Button { GestureRecognizers.Count: 0 } button)
+        {
+            button.SendClicked();
+            return;
+        }
+        for (; element is not Page; element = element.Parent)
+        {
+            if (element is View { GestureRecognizers.Count: > 0 } view)
+            {
+                typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.NonPublic | BindingFlags.Instance)!
+                    .Invoke(view.GestureRecognizers.OfType<TapGestureRecognizer>().First(), new object[] { view, null });
+                return;
+            }
+            if (Visible(element).OfType<CheckBox>().FirstOrDefault() is { } box)
+            {
+                box.IsChecked = !box.IsChecked;
+                return;
+            }
+            if (Visible(element).OfType<Switch>().FirstOrDefault() is { } toggle)
+            {
+                toggle.IsToggled = !toggle.IsToggled;
+                return;
+            }
+        }
+    });
+
+    // Types into the entry with this placeholder, or the one after a label with this text.
+    public static Task Type(Window window, string field, string text) => OnMain(() =>
+    {
+        string label = null;
+        foreach (var element in Visible(CurrentPage(window)))
+        {
+            if (element is Entry entry && (entry.Placeholder == field || label == field))
+            {
+                entry.Text = text;
+                return;
+            }
+            label = (element as Label)?.Text ?? label;
+        }
+        throw new ArgumentException("no field " + field);
+    });
+
+    // The phone's back button: the page may keep it for itself, else it goes back a page.
+    public static Task Back(Window window) => OnMain(() =>
+    {
+        if (!CurrentPage(window).SendBackButtonPressed())
+            window.Page.Navigation.PopAsync();
+    });
 
     // MAUI's setters for these services are internal.
     static void SetDefault(Type service, object implementation) =>
