@@ -72,6 +72,7 @@ public static class Phone
         Button button => $"({button.Text})",
         CheckBox box => box.IsChecked ? "[x]" : "[ ]",
         Switch toggle => toggle.IsToggled ? "[on]" : "[off]",
+        DatePicker picker => $"<{picker.Date?.ToString(picker.Format)}>",
         _ => null
     };
 
