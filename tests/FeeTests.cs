@@ -50,6 +50,7 @@ public class FeeTests : AppTest
         var installments = Rows<PayFeesPage.FeeInstallment>(list);
         Assert.Equal(new[] { "Apr-Jun", "Jul-Sep", "Oct-Dec", "Jan-Mar" }, installments.Select(i => i.MTH));
         Assert.Equal(new[] { "Green", "Green", "Red" }, installments.Take(3).Select(i => i.Color));
+        Assert.Equal(new[] { 0m, 0m, 6500m, 6300m }, installments.Select(i => i.MonthBalance));
         Assert.Equal("2026-27", Named<Label>(pay, "session").Text);
         var payNow = Named<Button>(pay, "btnPayNow");
         Assert.False(payNow.IsEnabled);

@@ -39,6 +39,16 @@ public class StaffTests : AppTest
     }
 
     [Fact]
+    public async Task Messages_tile_lists_the_messages_of_the_staff_members_classes()
+    {
+        await StaffHome();
+        await Tap("Messages");
+        var list = Named<CollectionView>(await UntilShown<StudentMessages>(), "monthList");
+        await Until(() => list.ItemsSource != null);
+        Assert.Equal(new[] { "14 Dec 2026", "12 Dec 2026", "10 Dec 2026" }, Rows<EMessages>(list).Select(m => m.Date));
+    }
+
+    [Fact]
     public async Task Marking_attendance_saves_the_codes_and_marks_the_class()
     {
         await StaffHome();

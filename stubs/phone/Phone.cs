@@ -13,7 +13,7 @@ using Microsoft.Extensions.DependencyInjection;
 public static class Phone
 {
     public static readonly string DefaultPreferencesFile =
-        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "school-phone", "preferences.json");
+        Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "school-phone", "preferences.json");
 
     // True once the app has asked the phone to close it.
     public static bool QuitRequested { get; set; }
