@@ -91,4 +91,12 @@ public abstract class AppTest : IAsyncLifetime
     protected Task Type(string field, string text) => Phone.Type(Window, field, text);
 
     protected static List<T> Rows<T>(CollectionView list) => ((IEnumerable<T>)list.ItemsSource)?.ToList();
+
+    // Waits until the page's list has its rows, and returns them.
+    protected static async Task<List<T>> Shown<T>(Page page, string list)
+    {
+        var view = Named<CollectionView>(page, list);
+        await Until(() => view.ItemsSource != null);
+        return Rows<T>(view);
+    }
 }

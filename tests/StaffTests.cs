@@ -43,9 +43,8 @@ public class StaffTests : AppTest
     {
         await StaffHome();
         await Tap("Messages");
-        var list = Named<CollectionView>(await UntilShown<StudentMessages>(), "monthList");
-        await Until(() => list.ItemsSource != null);
-        Assert.Equal(new[] { "14 Dec 2026", "12 Dec 2026", "10 Dec 2026" }, Rows<EMessages>(list).Select(m => m.Date));
+        var messages = await Shown<EMessages>(await UntilShown<StudentMessages>(), "monthList");
+        Assert.Equal(new[] { "14 Dec 2026", "12 Dec 2026", "10 Dec 2026" }, messages.Select(m => m.Date));
     }
 
     [Fact]

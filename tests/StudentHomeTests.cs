@@ -7,13 +7,6 @@ public class StudentHomeTests : AppTest
 {
     Task<HomePage> Home(string registration = "S1001") => Open(registration, () => new HomePage());
 
-    async Task<List<T>> Shown<T>(Page page, string list)
-    {
-        var view = Named<CollectionView>(page, list);
-        await Until(() => view.ItemsSource != null);
-        return Rows<T>(view);
-    }
-
     [Fact]
     public async Task Home_shows_profile_and_refreshes_on_pull()
     {
