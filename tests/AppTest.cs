@@ -49,7 +49,7 @@ public abstract class AppTest : IAsyncLifetime
     protected Window StartApp(string username = null, string password = null, string roleid = null)
     {
         if (username != null)
-            File.WriteAllText(_preferences, $"{{\"username\":\"{username}\",\"password\":\"{password}\",\"roleid\":\"{roleid}\"}}");
+            File.WriteAllText(_preferences, $"{{\"username\":\"{username}\",\"SecureStorage/password\":\"{password}\",\"roleid\":\"{roleid}\"}}");
         return Window = Phone.Start(_preferences);
     }
 

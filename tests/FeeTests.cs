@@ -91,6 +91,36 @@ public class FeeTests : AppTest
         await UntilShown<FeeDashboardPage>();
     }
 
+    [Fact]
+    public async Task Pay_right_after_loading_pays_the_first_installment_when_it_is_due()
+    {
+        await StartPortal("\"Paid\": 6000", "\"Paid\": 0");
+        var pay = await Open("S1001", () => new PayFeesPage());
+        await Until(() => Named<CollectionView>(pay, "installmentList").ItemsSource != null);
+        await Loaded(pay);
+        Assert.True(Named<Button>(pay, "btnPayNow").IsEnabled);
+
+        await Tap("Pay Now");
+        var confirm = await UntilShown<ConfirmPaymentPage>();
+        await Until(() => Named<Button>(confirm, "btnProceedPay").IsEnabled);
+        Assert.Equal("₹ 6000", Named<Entry>(confirm, "txtTotalFee").Text);
+    }
+
+    [Fact]
+    public async Task Fee_pages_recover_when_the_school_cannot_be_reached()
+    {
+        var pay = await Open("S1001", () => new PayFeesPage());
+        await Until(() => Named<CollectionView>(pay, "installmentList").ItemsSource != null);
+        await Loaded(pay);
+        await Portal.StopAsync();
+
+        await Phone.OnMain(() => new Payment("559", "2026-27", "Aarav Sharma", "9876543210", "aarav@example.com", "NA"));
+        await Tap("Oct-Dec");
+        await Loaded(pay);
+        var confirm = await Phone.OnMain(() => new ConfirmPaymentPage("559", "2026-27"));
+        await Loaded(confirm);
+    }
+
     [Theory]
     [InlineData("Candidate Name *", " ", "lblNameError")]
     [InlineData("Email *", "aarav.example.com", "lblEmailError")]

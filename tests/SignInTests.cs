@@ -43,7 +43,8 @@ public class SignInTests : AppTest
         await UntilShown<HomePage>();
         Assert.Equal("S1001", Session.Registration);
         Assert.Equal("S1001", Preferences.Get("username", ""));
-        Assert.Equal("pass123", Preferences.Get("password", ""));
+        Assert.Equal("pass123", await SecureStorage.Default.GetAsync("password"));
+        Assert.False(Preferences.ContainsKey("password"));
         Assert.Equal("5", Preferences.Get("roleid", ""));
     }
 
@@ -104,11 +105,26 @@ public class SignInTests : AppTest
         await Tap("Update Password");
 
         await Until(() => Screen.Contains("Password Updated"));
-        Assert.Equal("newpass", Preferences.Get("password", ""));
+        Assert.Equal("newpass", await SecureStorage.Default.GetAsync("password"));
+        Assert.False(Preferences.ContainsKey("password"));
         await Tap("OK");
         await UntilShown<HomePage>();
         Assert.Equal("S1001", (await new LoginService().Login("S1001", "newpass", "NA")).username);
         Assert.Equal("NA", (await new LoginService().Login("S1001", "pass123", "NA")).username);
+    }
+
+    [Fact]
+    public async Task Refused_password_change_keeps_the_saved_password()
+    {
+        await Open("S9999", () => new ChangePassword());
+        await SecureStorage.Default.SetAsync("password", "pass123");
+        await Type("Enter new password", "newpass");
+        await Type("Confirm password", "newpass");
+        await Tap("Update Password");
+
+        await Until(() => Screen.Contains("Error. Password Not Updated"));
+        Assert.Equal("pass123", await SecureStorage.Default.GetAsync("password"));
+        Assert.False(Preferences.ContainsKey("password"));
     }
 
     [Theory]
@@ -159,7 +175,7 @@ public class SignInTests : AppTest
         await Tap("Confirm");
 
         Assert.False(Preferences.ContainsKey("username"));
-        Assert.False(Preferences.ContainsKey("password"));
+        Assert.Null(await SecureStorage.Default.GetAsync("password"));
         Assert.False(Preferences.ContainsKey("roleid"));
         Assert.True(Phone.QuitRequested);
     }

@@ -161,7 +161,7 @@ namespace UIMock
 
         private void OnProfileTapped(object sender, TappedEventArgs e)
         {
-            themeSwitch.IsToggled = Application.Current?.UserAppTheme == AppTheme.Dark;
+            themeSwitch.IsToggled = Application.Current?.RequestedTheme == AppTheme.Dark;
             profileOverlay.IsVisible = true;
         }
 

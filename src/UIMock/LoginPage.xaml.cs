@@ -69,7 +69,7 @@ public partial class LoginPage : ContentPage
         if (Aloginresultlist.username != "NA")
         {
             Preferences.Set("username", this.UserName.Text);
-            Preferences.Set("password", this.password.Text);
+            await SecureStorage.Default.SetAsync("password", this.password.Text);
 
             // Hide busy overlay
             BusyOverlay.IsVisible = false;

@@ -35,7 +35,7 @@ namespace UIMock
         { 
 
             string UserName = Preferences.Get("username", "DefaultValue").ToString();
-            string Password = Preferences.Get("password", "DefaultValue").ToString();
+            string Password = await SecureStorage.Default.GetAsync("password") ?? "DefaultValue";
             string Roleid = Preferences.Get("roleid", "DefaultValue").ToString();
             UIMock.Models.UserInfo logindata = await _Login.Login(UserName, Password, "NA");
             if (logindata.username != "NA")

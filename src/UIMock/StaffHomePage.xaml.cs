@@ -14,10 +14,10 @@ namespace UIMock
             InitializeComponent();
 
             pullToRefresh.Refreshing += PullToRefresh_Refreshing;
-            LoadData();
+            _ = LoadData();
         }
 
-        private async void LoadData()
+        private async Task LoadData()
         {
             await LoadProfile();
             await LoadClasses();
@@ -30,7 +30,7 @@ namespace UIMock
             {
                 ShowLoader(true);
 
-                var httpClient = new HttpClient();
+                using var httpClient = new HttpClient();
                 string apiUrl = maui_welletia.helpers.AppSettings.ApiUrl + "WelleTiaStudents/StudentsProfile";
                 httpClient.BaseAddress = new Uri(apiUrl);
 
@@ -46,7 +46,7 @@ namespace UIMock
                     "application/json"
                 );
 
-                var response = await httpClient.PostAsync("", content);
+                using var response = await httpClient.PostAsync("", content);
 
                 if (response.IsSuccessStatusCode)
                 {
@@ -57,15 +57,16 @@ namespace UIMock
                         staffName.Text = profile.CandidateName?.Replace("( Sibling )", "");
                     }
 
-                    if (profile.Appversion.ToString() != AppVersion)
+                    if (profile?.Appversion != null && profile.Appversion.ToString() != AppVersion)
                     {
                         appurl = profile.AppUrl.ToString();
                         updateOverlay.IsVisible = true;
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                showpopup(ex.Message);
             }
             finally
             {
@@ -183,10 +184,10 @@ namespace UIMock
             messageOverlay.IsVisible = false;
         }
 
-        private void PullToRefresh_Refreshing(object sender, EventArgs e)
+        private async void PullToRefresh_Refreshing(object sender, EventArgs e)
         {
             pullToRefresh.IsRefreshing = true;
-            LoadData();
+            await LoadData();
             pullToRefresh.IsRefreshing = false;
         }
 
@@ -246,7 +247,7 @@ namespace UIMock
 
         private void OnProfileTapped(object sender, TappedEventArgs e)
         {
-            themeSwitch.IsToggled = Application.Current?.UserAppTheme == AppTheme.Dark;
+            themeSwitch.IsToggled = Application.Current?.RequestedTheme == AppTheme.Dark;
             profileOverlay.IsVisible = true;
         }
 

@@ -72,10 +72,10 @@ public partial class ChangePassword : ContentPage
         IMessages stuMessages = new StuMessages();
 
         string res = await stuMessages.Changepassword(oldpassword, confirmpassword);
-        Preferences.Set("password", oldpassword);
         BusyOverlay.IsVisible = false;
         if (res == "success")
         {
+            await SecureStorage.Default.SetAsync("password", oldpassword);
             _navigateAfterDismiss = true;
             showpopup("Password Updated");
 

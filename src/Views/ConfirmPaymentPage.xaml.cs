@@ -40,7 +40,15 @@ public partial class ConfirmPaymentPage : ContentPage
     private async void LoadData()
     {
         // Fetch fee; fetching will pre-fill the form
-        await FetchPayableAmount(_dueIds, _session);
+        try
+        {
+            await FetchPayableAmount(_dueIds, _session);
+        }
+        catch (Exception ex)
+        {
+            ShowLoader(false);
+            await DisplayAlert("Error", ex.Message, "OK");
+        }
     }
 
 
@@ -93,9 +101,9 @@ public partial class ConfirmPaymentPage : ContentPage
 
         if (summary != null)
         {
-            int finalAmount = (int)summary.FinalTotal - (int)summary.Discount;
+            decimal finalAmount = summary.FinalTotal - summary.Discount;
 
-            txtTotalFee.Text = "₹ " + finalAmount.ToString();
+            txtTotalFee.Text = "₹ " + finalAmount.ToString("0.##");
 
             txtCandidateName.Text = summary.CandidateName;
             txtEmail.Text = summary.StudentEmail;
@@ -153,7 +161,7 @@ public partial class ConfirmPaymentPage : ContentPage
         else
         {
             // Reset to Disabled color based on theme
-            var isDark = Application.Current?.UserAppTheme == AppTheme.Dark;
+            var isDark = Application.Current?.RequestedTheme == AppTheme.Dark;
             btnProceedPay.BackgroundColor = isDark ? Color.FromArgb("#334155") : Color.FromArgb("#E0E0E0");
             btnProceedPay.TextColor = isDark ? Color.FromArgb("#64748B") : Color.FromArgb("#9E9E9E");
         }

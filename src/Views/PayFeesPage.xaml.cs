@@ -86,7 +86,7 @@ public partial class PayFeesPage : ContentPage
             else
             {
                 // Disabled colors
-                bool isDarkMode = Application.Current?.UserAppTheme == AppTheme.Dark;
+                bool isDarkMode = Application.Current?.RequestedTheme == AppTheme.Dark;
                 btnPayNow.BackgroundColor = isDarkMode ? Color.FromArgb("#334155") : Color.FromArgb("#E0E0E0");
                 btnPayNow.TextColor = isDarkMode ? Color.FromArgb("#64748B") : Color.FromArgb("#9E9E9E");
             }
@@ -120,7 +120,7 @@ public partial class PayFeesPage : ContentPage
                 lblDueFee.Text = "₹ 0";
                 btnPayNow.IsEnabled = false;
 
-                bool isDarkMode = Application.Current?.UserAppTheme == AppTheme.Dark;
+                bool isDarkMode = Application.Current?.RequestedTheme == AppTheme.Dark;
                 btnPayNow.BackgroundColor = isDarkMode ? Color.FromArgb("#334155") : Color.FromArgb("#E0E0E0");
                 btnPayNow.TextColor = isDarkMode ? Color.FromArgb("#64748B") : Color.FromArgb("#9E9E9E");
                 ShowLoader(false);
@@ -129,7 +129,15 @@ public partial class PayFeesPage : ContentPage
 
             DueIds = dueIds;
             ShowLoader(false);
-            await FetchPayableAmount(dueIds);
+            try
+            {
+                await FetchPayableAmount(dueIds);
+            }
+            catch (Exception ex)
+            {
+                ShowLoader(false);
+                await DisplayAlert("Error", ex.Message, "OK");
+            }
         }
     }
     private async Task FetchPayableAmount(string dueIds)
@@ -173,8 +181,8 @@ public partial class PayFeesPage : ContentPage
 
         if (dues != null)
         {
-            int amt = (int)dues.FinalTotal - (int)dues.Discount;
-            lblDueFee.Text = "₹ " + amt.ToString(); ;
+            decimal amt = dues.FinalTotal - dues.Discount;
+            lblDueFee.Text = "₹ " + amt.ToString("0.##"); ;
             btnPayNow.IsEnabled = dues.FinalTotal > 0;
 
             btnPayNow.BackgroundColor = Color.FromArgb("#3B82F6");
@@ -186,7 +194,7 @@ public partial class PayFeesPage : ContentPage
 
     private void OnFeePayClicked(object sender, EventArgs e)
     {
-        var dueIds = DueIds;
+        var dueIds = DueIds ?? _allInstallments.FirstOrDefault()?.Id;
         var session = SessionD;
         Navigation.PushAsync(new ConfirmPaymentPage(dueIds,session));
     }

@@ -48,7 +48,7 @@ public partial class Payment : ContentPage
                 webView.Settings.LoadWithOverviewMode = true;
                 webView.Settings.UseWideViewPort = true;
 
-                webView.SetWebViewClient(new MauiUpiWebViewClient());
+                webView.SetWebViewClient(new MauiUpiWebViewClient((Microsoft.Maui.Handlers.WebViewHandler)PaymentWebView.Handler));
             }
         };
 #endif
@@ -57,7 +57,14 @@ public partial class Payment : ContentPage
 
     private async void LoadData()
     {
-        await FetchPayableAmount(_dueIds, _session);
+        try
+        {
+            await FetchPayableAmount(_dueIds, _session);
+        }
+        catch (Exception ex)
+        {
+            await DisplayAlert("Error", ex.Message, "OK");
+        }
     }
 
 
@@ -325,8 +332,12 @@ public partial class Payment : ContentPage
     }
 
 #if ANDROID
-    public class MauiUpiWebViewClient : WebViewClient
+    public class MauiUpiWebViewClient : Microsoft.Maui.Platform.MauiWebViewClient
     {
+        public MauiUpiWebViewClient(Microsoft.Maui.Handlers.WebViewHandler handler) : base(handler)
+        {
+        }
+
         public override bool ShouldOverrideUrlLoading(Android.Webkit.WebView view, IWebResourceRequest request)
         {
             var url = request?.Url?.ToString() ?? "";

@@ -84,7 +84,7 @@ namespace maui_welletia.Views
             string darkColor = values[1]?.ToString();
 
             var app = Application.Current;
-            bool isDark = app != null && app.UserAppTheme == AppTheme.Dark;
+            bool isDark = app != null && app.RequestedTheme == AppTheme.Dark;
 
             string colorString = isDark ? darkColor : lightColor;
 

@@ -35,8 +35,9 @@ public static class Phone
     {
         _main ??= new PhoneMainThread();
         DispatcherProvider.SetCurrent(_main);
-        SetDefault(typeof(Preferences), new PhonePreferences(preferencesFile));
-        SetDefault(typeof(SecureStorage), new PhoneSecureStorage());
+        var preferences = new PhonePreferences(preferencesFile);
+        SetDefault(typeof(Preferences), preferences);
+        SetDefault(typeof(SecureStorage), new PhoneSecureStorage(preferences));
         SetDefault(typeof(Launcher), new PhoneLauncher());
         SetDefault(typeof(Browser), new PhoneLauncher());
         QuitRequested = false;
@@ -326,21 +327,27 @@ class PhonePreferences(string file) : IPreferences
     }
 }
 
-class PhoneSecureStorage : ISecureStorage
+// SecureStorage kept in the same file under its own name, so that it too survives a restart as on a phone.
+class PhoneSecureStorage(IPreferences store) : ISecureStorage
 {
-    readonly Dictionary<string, string> _values = new();
+    const string Name = "SecureStorage";
 
-    public Task<string> GetAsync(string key) => Task.FromResult(_values.GetValueOrDefault(key));
+    public Task<string> GetAsync(string key) => Task.FromResult(store.Get<string>(key, null, Name));
 
     public Task SetAsync(string key, string value)
     {
-        _values[key] = value;
+        store.Set(key, value, Name);
         return Task.CompletedTask;
     }
 
-    public bool Remove(string key) => _values.Remove(key);
+    public bool Remove(string key)
+    {
+        var had = store.ContainsKey(key, Name);
+        store.Remove(key, Name);
+        return had;
+    }
 
-    public void RemoveAll() => _values.Clear();
+    public void RemoveAll() => store.Clear(Name);
 }
 
 // Launcher and Browser: the phone has no other apps, so it prints the address it was asked to open.

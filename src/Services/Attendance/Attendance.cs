@@ -11,7 +11,7 @@ namespace maui_welletia.Services.Attendance
         public async Task<List<AttDetails>> GetAttDetails(string mth)
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/AttendanceDetails";
             client.BaseAddress = new Uri(url);
 
@@ -24,7 +24,7 @@ namespace maui_welletia.Services.Attendance
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {
@@ -36,7 +36,7 @@ namespace maui_welletia.Services.Attendance
        public async Task<List<AttMonths>> GetAttMonths()
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/AttendanceMonths";
             client.BaseAddress = new Uri(url);
 
@@ -49,7 +49,7 @@ namespace maui_welletia.Services.Attendance
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {

@@ -10,7 +10,7 @@ namespace maui_welletia.Services.HolidayList
         public async Task<List<Holidays>> GetHolidays()
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/GetSchoolHolidays";
             client.BaseAddress = new Uri(url);
 
@@ -18,7 +18,7 @@ namespace maui_welletia.Services.HolidayList
             string apiUrl = "";
 
             // Send a GET request to the API  
-            HttpResponseMessage response = await client.GetAsync(apiUrl);
+            using HttpResponseMessage response = await client.GetAsync(apiUrl);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {

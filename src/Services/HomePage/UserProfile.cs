@@ -13,7 +13,7 @@ namespace maui_welletia.Services.HomePage
         public async Task<StuProfile> GetUserProfile()
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/StudentsProfile";
             client.BaseAddress = new Uri(url);
             // Serialize the request data to JSON  
@@ -25,7 +25,7 @@ namespace maui_welletia.Services.HomePage
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {

@@ -11,7 +11,7 @@ namespace maui_welletia.Services.Messages
         public async Task<List<Econtent>> GetStuEContent()
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/getAssignmentsEContent";
             client.BaseAddress = new Uri(url);
 
@@ -24,7 +24,7 @@ namespace maui_welletia.Services.Messages
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {
@@ -36,7 +36,7 @@ namespace maui_welletia.Services.Messages
         public async Task<List<EMessages>> GetStuMessages()
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/MessageDetails";
             client.BaseAddress = new Uri(url);
 
@@ -49,7 +49,7 @@ namespace maui_welletia.Services.Messages
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {
@@ -61,7 +61,7 @@ namespace maui_welletia.Services.Messages
         public async Task<List<EResult>> GetStuResult()
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/ResultMaster";
             client.BaseAddress = new Uri(url);
 
@@ -74,7 +74,7 @@ namespace maui_welletia.Services.Messages
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {
@@ -86,7 +86,7 @@ namespace maui_welletia.Services.Messages
         public async Task<List<EResultDetails>> GetStuResultDetails(string rid,string cid)
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/ResultMasterDetails";
             client.BaseAddress = new Uri(url);
 
@@ -99,7 +99,7 @@ namespace maui_welletia.Services.Messages
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {
@@ -111,7 +111,7 @@ namespace maui_welletia.Services.Messages
         public async Task<List<TransportDetails>> Gettransportdetails()
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/getTransportdetails";
             client.BaseAddress = new Uri(url);
 
@@ -124,7 +124,7 @@ namespace maui_welletia.Services.Messages
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {
@@ -136,7 +136,7 @@ namespace maui_welletia.Services.Messages
         public async Task<List<feesDetails>> Getfeedetails()
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/getFeePaymentDetails";
             client.BaseAddress = new Uri(url);
 
@@ -149,7 +149,7 @@ namespace maui_welletia.Services.Messages
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {
@@ -161,7 +161,7 @@ namespace maui_welletia.Services.Messages
         public async Task<List<TestDetails>> TestDetailsData()
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/CADetails";
             client.BaseAddress = new Uri(url);
 
@@ -174,7 +174,7 @@ namespace maui_welletia.Services.Messages
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {
@@ -186,7 +186,7 @@ namespace maui_welletia.Services.Messages
         public async Task<string> Changepassword(string old , string newpass)
         {
             // Create an instance of HttpClient  
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             var url = helpers.AppSettings.ApiUrl + "WelleTiaStudents/WelleTiaChangePwd";
             client.BaseAddress = new Uri(url);
 
@@ -199,7 +199,7 @@ namespace maui_welletia.Services.Messages
             string apiUrl = "";
 
             // Send a POST request to the API  
-            HttpResponseMessage response = await client.PostAsync(apiUrl, content);
+            using HttpResponseMessage response = await client.PostAsync(apiUrl, content);
             // Check if the response is successful  
             if (response.IsSuccessStatusCode)
             {
