@@ -96,7 +96,7 @@ public class FeeTests : AppTest
     {
         await StartPortal("\"Paid\": 6000", "\"Paid\": 0");
         var pay = await Open("S1001", () => new PayFeesPage());
-        await Until(() => Named<CollectionView>(pay, "installmentList").ItemsSource != null);
+        await Shown<PayFeesPage.FeeInstallment>(pay, "installmentList");
         await Loaded(pay);
         Assert.True(Named<Button>(pay, "btnPayNow").IsEnabled);
 
@@ -110,7 +110,7 @@ public class FeeTests : AppTest
     public async Task Fee_pages_recover_when_the_school_cannot_be_reached()
     {
         var pay = await Open("S1001", () => new PayFeesPage());
-        await Until(() => Named<CollectionView>(pay, "installmentList").ItemsSource != null);
+        await Shown<PayFeesPage.FeeInstallment>(pay, "installmentList");
         await Loaded(pay);
         await Portal.StopAsync();
 
