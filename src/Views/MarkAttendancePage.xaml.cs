@@ -17,10 +17,10 @@ public partial class MarkAttendancePage : ContentPage
         datePicker.Date = DateTime.Today;
     }
 
-    // The student card template, built by the nested class y in this page's template part.
-    private object LoadDataTemplate() => new y { root = this }.LoadDataTemplate();
+    // The student card template, built in MarkAttendancePage.StudentCard.cs.
+    private object LoadDataTemplate() => new StudentCardTemplate { root = this }.LoadDataTemplate();
 
-    private sealed partial class y
+    private sealed partial class StudentCardTemplate
     {
         public MarkAttendancePage root;
     }

@@ -6,7 +6,7 @@ namespace maui_welletia.Views;
 
 public partial class MarkAttendancePage : ContentPage
 {
-    private sealed partial class y
+    private sealed partial class StudentCardTemplate
     {
         /// <summary>
         /// Page resources are checked before application resources, so a page-level key with the
@@ -60,7 +60,7 @@ public partial class MarkAttendancePage : ContentPage
             {
                 FontFamily = "LatoBold",
                 FontSize = 13,
-                TextColor = Color.FromArgb("#3B82F6"),
+                TextColor = AccentColor,
                 HorizontalOptions = LayoutOptions.Center,
                 VerticalOptions = LayoutOptions.Center
             };
