@@ -64,9 +64,9 @@ public partial class LoginPage : ContentPage
         // Show busy overlay
         BusyOverlay.IsVisible = true;
 
-        UserInfo Aloginresultlist = await _Login.Login(UserName.Text, this.password.Text, token.ToString());
+        UserInfo loginResult = await _Login.Login(UserName.Text, this.password.Text, token.ToString());
 
-        if (Aloginresultlist.username != "NA")
+        if (loginResult.username != "NA")
         {
             Preferences.Set("username", this.UserName.Text);
             await SecureStorage.Default.SetAsync("password", this.password.Text);
@@ -78,7 +78,7 @@ public partial class LoginPage : ContentPage
             await Task.Delay(3000);
 
             maui_welletia.Models.Session.Registration = this.UserName.Text;
-            if (Aloginresultlist.RoleID == "5")
+            if (loginResult.RoleID == "5")
             {
                 Preferences.Set("roleid", "5");
                 var HomePage = new HomePage();
@@ -86,7 +86,7 @@ public partial class LoginPage : ContentPage
             }
             else
             {
-                Preferences.Set("roleid", Aloginresultlist.RoleID);
+                Preferences.Set("roleid", loginResult.RoleID);
                 var StaffHome = new StaffHomePage();
                 await Navigation.PushAsync(StaffHome);
             }

@@ -65,17 +65,17 @@ public partial class ChangePassword : ContentPage
     // ---------------- API RESULT ----------------
     public async void Result()
     {
-        string oldpassword = UserName.Text.Trim();
-        string confirmpassword = password.Text.Trim();
+        string newPassword = UserName.Text.Trim();
+        string confirmPassword = password.Text.Trim();
 
         BusyOverlay.IsVisible = true;
         IMessages stuMessages = new StuMessages();
 
-        string res = await stuMessages.Changepassword(oldpassword, confirmpassword);
+        string res = await stuMessages.Changepassword(newPassword, confirmPassword);
         BusyOverlay.IsVisible = false;
         if (res == "success")
         {
-            await SecureStorage.Default.SetAsync("password", oldpassword);
+            await SecureStorage.Default.SetAsync("password", newPassword);
             _navigateAfterDismiss = true;
             showpopup("Password Updated");
 

@@ -6,10 +6,10 @@ public partial class holidaysList : ContentPage
 	public holidaysList()
 	{
 		InitializeComponent();
-		get();
+		LoadHolidays();
 	}
 
-	public void get()
+	public void LoadHolidays()
 	{
         ShowLoader(true);
 

@@ -71,11 +71,11 @@ public partial class Payment : ContentPage
 
     private async Task FetchPayableAmount(string dueIds, string session)
     {
-        var bregno = Session.Registration ?? string.Empty;
+        var regNo = Session.Registration ?? string.Empty;
 
         var payload = new PaymentAmountRequest
         {
-            RegNo = $"{bregno}",
+            RegNo = $"{regNo}",
             DueIds = dueIds,
             Session = session,
             SchoolId = "1"
@@ -118,7 +118,7 @@ public partial class Payment : ContentPage
         {
             Amount = summary.FinalTotal.ToString();
         }
-        InitPayment(_name, _contact, _email, _address, bregno, Amount);
+        InitPayment(_name, _contact, _email, _address, regNo, Amount);
     }
 
     public class PaymentInitRequest

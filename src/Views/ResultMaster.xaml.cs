@@ -5,7 +5,7 @@ using maui_welletia.Services.Messages;
 
 public partial class ResultMaster : ContentPage
 {
-    List<EResult> AttMonthList = new List<EResult>();
+    List<EResult> ResultList = new List<EResult>();
 
     public ResultMaster()
 	{
@@ -20,9 +20,9 @@ public partial class ResultMaster : ContentPage
 
         BusyIndicator.IsRunning = true;
 
-        AttMonthList = await ((IMessages)new StuMessages()).GetStuResult();
+        ResultList = await ((IMessages)new StuMessages()).GetStuResult();
 
-        monthList.ItemsSource = AttMonthList;
+        monthList.ItemsSource = ResultList;
 
         BusyIndicator.IsRunning = false;
 

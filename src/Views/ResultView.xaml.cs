@@ -7,22 +7,22 @@ public partial class ResultView : ContentPage
 {
 	 
     
-    List<EResultDetails> AttMonthList = new List<EResultDetails>();
-    public ResultView(string re)
+    List<EResultDetails> ResultDetails = new List<EResultDetails>();
+    public ResultView(string ids)
 	{
 		InitializeComponent();
-        getresult(re);
+        getresult(ids);
     }
-    public async void getresult(string re)
+    public async void getresult(string ids)
     {
-        string[] result = re.Split(',');
-        string admno = result[0].Trim().ToString();
-        string branch = result[1].Trim().ToString();
+        string[] result = ids.Split(',');
+        string resultId = result[0].Trim().ToString();
+        string classId = result[1].Trim().ToString();
         IMessages iSchoolService = new StuMessages();
-        AttMonthList = await iSchoolService.GetStuResultDetails(admno, branch);
-        if (AttMonthList == null || AttMonthList.Count == 0)
+        ResultDetails = await iSchoolService.GetStuResultDetails(resultId, classId);
+        if (ResultDetails == null || ResultDetails.Count == 0)
             return;
-        string resultdata = AttMonthList[0].Resulthtml.ToString();
+        string resultdata = ResultDetails[0].Resulthtml.ToString();
       
         HtmlWebViewSource htmlSource = new HtmlWebViewSource();
         htmlSource.Html = resultdata;

@@ -5,25 +5,25 @@ namespace maui_welletia.Views;
 
 public partial class StuAttDetails : ContentPage
 {
-    List<AttDetails> AttMonthList = new List<AttDetails>();
+    List<AttDetails> DayList = new List<AttDetails>();
 
-	public StuAttDetails(string d)
+	public StuAttDetails(string month)
 	{
 		InitializeComponent();
 
-        AttMon(d);
+        AttMon(month);
     }
 
-    public async void AttMon(string s)
+    public async void AttMon(string month)
     {
         ShowLoader(true);
 
-        AttMonthList = await ((IAttendance)new Services.Attendance.Attendance()).GetAttDetails(s);
-        monthList.ItemsSource = AttMonthList;
+        DayList = await ((IAttendance)new Services.Attendance.Attendance()).GetAttDetails(month);
+        monthList.ItemsSource = DayList;
 
-        if (AttMonthList.Count > 0)
+        if (DayList.Count > 0)
         {
-            attp.Text = AttMonthList[0].AttMonth.ToString();
+            attp.Text = DayList[0].AttMonth.ToString();
         }
         else
         {

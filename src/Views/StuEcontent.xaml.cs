@@ -11,7 +11,7 @@ namespace maui_welletia.Views;
 
 public partial class StuEcontent : ContentPage
 {
-    private List<Econtent> AttMonthList = new List<Econtent>();
+    private List<Econtent> ContentList = new List<Econtent>();
 
     public ICommand TapCommand => new Command<string>(async (url) =>
     {
@@ -21,7 +21,7 @@ public partial class StuEcontent : ContentPage
     public StuEcontent()
     {
         InitializeComponent();
-        GetMessages();
+        GetEContent();
 
         BindingContext = this;
     }
@@ -31,12 +31,12 @@ public partial class StuEcontent : ContentPage
     {
         LoaderOverlay.IsVisible = show;
     }
-    public async void GetMessages()
+    public async void GetEContent()
     {
         ShowLoader(true);
         BusyIndicator.IsRunning = true;
-        AttMonthList = await ((IMessages)new StuMessages()).GetStuEContent();
-        monthList.ItemsSource = AttMonthList;
+        ContentList = await ((IMessages)new StuMessages()).GetStuEContent();
+        monthList.ItemsSource = ContentList;
          BusyIndicator.IsRunning = false;
         ShowLoader(false);
     }

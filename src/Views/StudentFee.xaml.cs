@@ -10,7 +10,7 @@ using System.Collections.Generic;
 
 public partial class StudentFee : ContentPage
 {
-    private List<feesDetails> AttMonthList = new List<feesDetails>();
+    private List<feesDetails> FeeList = new List<feesDetails>();
 
     public StudentFee()
     {
@@ -30,14 +30,14 @@ public partial class StudentFee : ContentPage
         ShowLoader(true);
         BusyIndicator.IsRunning = true;
         IMessages callapi = new StuMessages();
-        AttMonthList =await callapi.Getfeedetails();
+        FeeList =await callapi.Getfeedetails();
 
-        feelist.ItemsSource = AttMonthList;
+        feelist.ItemsSource = FeeList;
 
-        if (AttMonthList.Count > 0)
+        if (FeeList.Count > 0)
         {
-            mthfee.Text = AttMonthList[0].MonthlyFee.ToString();
-            tfee.Text = AttMonthList[0].TransportFee.ToString();
+            mthfee.Text = FeeList[0].MonthlyFee.ToString();
+            tfee.Text = FeeList[0].TransportFee.ToString();
         }
         else
         {

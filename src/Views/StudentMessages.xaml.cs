@@ -5,7 +5,7 @@ namespace maui_welletia.Views;
 
 public partial class StudentMessages : ContentPage
 {
-    List<EMessages> AttMonthList = new();
+    List<EMessages> MessageList = new();
     public StudentMessages()
     {
         InitializeComponent();
@@ -23,8 +23,8 @@ public partial class StudentMessages : ContentPage
 
             ShowLoader(true);
             BusyIndicator.IsRunning = true; // Show busy indicator
-            AttMonthList = await new StuMessages().GetStuMessages();
-            monthList.ItemsSource = AttMonthList;
+            MessageList = await new StuMessages().GetStuMessages();
+            monthList.ItemsSource = MessageList;
             BusyIndicator.IsRunning = false; // Hide busy indicator
         ShowLoader(false);
         }

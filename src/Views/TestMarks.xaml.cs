@@ -6,7 +6,7 @@ namespace maui_welletia.Views;
 public partial class TestMarks : ContentPage
 {
 
-    private List<TestDetails> AttMonthList = new List<TestDetails>();
+    private List<TestDetails> TestList = new List<TestDetails>();
     public TestMarks()
     {
         InitializeComponent();
@@ -22,8 +22,8 @@ public partial class TestMarks : ContentPage
     {
         ShowLoader(true);
         BusyIndicator.IsRunning = true;
-        AttMonthList = await ((IMessages)new StuMessages()).TestDetailsData();
-        feelist.ItemsSource = AttMonthList;
+        TestList = await ((IMessages)new StuMessages()).TestDetailsData();
+        feelist.ItemsSource = TestList;
         BusyIndicator.IsRunning = false;
         ShowLoader(false);
     }

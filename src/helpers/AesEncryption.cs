@@ -87,10 +87,10 @@ namespace maui_welletia.helpers
                 using (var ms = new MemoryStream(buffer))
                 using (var cs = new CryptoStream(ms, decryptor,
                                       CryptoStreamMode.Read))
-                using (var sr = new MemoryStream())
+                using (var plainStream = new MemoryStream())
                 {
-                    cs.CopyTo(sr);
-                    string plain = Encoding.UTF8.GetString(sr.ToArray());
+                    cs.CopyTo(plainStream);
+                    string plain = Encoding.UTF8.GetString(plainStream.ToArray());
 
                     string[] parts = plain.Split(new[] { '|' }, 2);
 
