@@ -70,53 +70,44 @@ namespace UIMock
 
         private void ViewAttendanceDetails(object sender, TappedEventArgs e)
         {
-            var detailPage = new maui_welletia.Views.holidaysList();
-            Navigation.PushAsync(detailPage);
+            Navigation.PushAsync(new maui_welletia.Views.holidaysList());
         }
 
         private void ViewAtt(object sender, TappedEventArgs e)
         {
-            var detailPage = new maui_welletia.Views.StudentAttendance();
-            Navigation.PushAsync(detailPage);
+            Navigation.PushAsync(new maui_welletia.Views.StudentAttendance());
         }
         private void mymessages(object sender, TappedEventArgs e)
         {
-            var detailPage = new maui_welletia.Views.StudentMessages();
-            Navigation.PushAsync(detailPage);
+            Navigation.PushAsync(new maui_welletia.Views.StudentMessages());
         }
         private void myContent(object sender, TappedEventArgs e)
         {
 
 #if !WINDOWS
-            var detailPage = new maui_welletia.Views.StuEcontent();
-            Navigation.PushAsync(detailPage);
+            Navigation.PushAsync(new maui_welletia.Views.StuEcontent());
 #else
-            var detailPage = new maui_welletia.Views.StuEcontentWeb();
-            Navigation.PushAsync(detailPage);
+            Navigation.PushAsync(new maui_welletia.Views.StuEcontentWeb());
 #endif
 
 
         }
         private void ViewResult(object sender, TappedEventArgs e)
         {
-            var detailPage = new maui_welletia.Views.ResultMaster();
-            Navigation.PushAsync(detailPage);
+            Navigation.PushAsync(new maui_welletia.Views.ResultMaster());
         }
         private void ViewFee(object sender, TappedEventArgs e)
         {
-            var feedlist = new maui_welletia.Views.FeeDashboardPage();
-            Navigation.PushAsync(feedlist);
+            Navigation.PushAsync(new maui_welletia.Views.FeeDashboardPage());
         }
         private void ViewTransport(object sender, TappedEventArgs e)
         {
-            var detailPage = new maui_welletia.Views.StuTransport();
-            Navigation.PushAsync(detailPage);
+            Navigation.PushAsync(new maui_welletia.Views.StuTransport());
         }
 
         private void ViewTest(object sender, TappedEventArgs e)
         {
-            var detailPage = new maui_welletia.Views.TestMarks();
-            Navigation.PushAsync(detailPage);
+            Navigation.PushAsync(new maui_welletia.Views.TestMarks());
         }
         private void TapGestureRecognizer_Tapped(object sender, TappedEventArgs e)
         {
@@ -155,8 +146,7 @@ namespace UIMock
 
         private void changepwd(object sender, TappedEventArgs e)
         {
-            var changepwd = new maui_welletia.Views.ChangePassword();
-            Navigation.PushAsync(changepwd);
+            Navigation.PushAsync(new maui_welletia.Views.ChangePassword());
         }
 
         private void OnProfileTapped(object sender, TappedEventArgs e)
@@ -178,8 +168,7 @@ namespace UIMock
         private void OnProfileChangePassword(object sender, TappedEventArgs e)
         {
             profileOverlay.IsVisible = false;
-            var changepwd = new maui_welletia.Views.ChangePassword();
-            Navigation.PushAsync(changepwd);
+            Navigation.PushAsync(new maui_welletia.Views.ChangePassword());
         }
         private void OnProfileLogout(object sender, TappedEventArgs e)
         {

@@ -57,14 +57,10 @@ public partial class LoginPage : ContentPage
         if (!ValidateLoginFields())
             return;
 
-        string token = "";
-        token = maui_welletia.Models.Session.FCm.ToString();
-        string username = this.UserName.Text;
-
         // Show busy overlay
         BusyOverlay.IsVisible = true;
 
-        UserInfo loginResult = await _Login.Login(UserName.Text, this.password.Text, token.ToString());
+        UserInfo loginResult = await _Login.Login(UserName.Text, this.password.Text, maui_welletia.Models.Session.FCm);
 
         if (loginResult.username != "NA")
         {
@@ -81,14 +77,12 @@ public partial class LoginPage : ContentPage
             if (loginResult.RoleID == "5")
             {
                 Preferences.Set("roleid", "5");
-                var HomePage = new HomePage();
-                await Navigation.PushAsync(HomePage);
+                await Navigation.PushAsync(new HomePage());
             }
             else
             {
                 Preferences.Set("roleid", loginResult.RoleID);
-                var StaffHome = new StaffHomePage();
-                await Navigation.PushAsync(StaffHome);
+                await Navigation.PushAsync(new StaffHomePage());
             }
         }
         else

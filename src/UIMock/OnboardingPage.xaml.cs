@@ -10,8 +10,7 @@ namespace UIMock
         private string _deviceToken;
         public OnboardingPage()
         {
-            if (Preferences.ContainsKey("username").ToString() == "True"
-                )
+            if (Preferences.ContainsKey("username"))
             {
                 LoginOnToken();
             }
@@ -34,22 +33,20 @@ namespace UIMock
         private async void LoginOnToken()
         { 
 
-            string UserName = Preferences.Get("username", "DefaultValue").ToString();
+            string UserName = Preferences.Get("username", "DefaultValue");
             string Password = await SecureStorage.Default.GetAsync("password") ?? "DefaultValue";
-            string Roleid = Preferences.Get("roleid", "DefaultValue").ToString();
+            string Roleid = Preferences.Get("roleid", "DefaultValue");
             UIMock.Models.UserInfo logindata = await _Login.Login(UserName, Password, "NA");
             if (logindata.username != "NA")
             {
                 Session.Registration = UserName;
                 if (Roleid == "5")
                 {
-                    HomePage homePage = new();
-                    await Navigation.PushAsync(homePage);
+                    await Navigation.PushAsync(new HomePage());
                 }
                 else
                 {
-                    StaffHomePage staffHome = new();
-                    await Navigation.PushAsync(staffHome);
+                    await Navigation.PushAsync(new StaffHomePage());
 
                 }
 
@@ -58,8 +55,7 @@ namespace UIMock
             {
 
                 showpopup("Please Login Again");
-                LoginPage loginpage = new();
-                await Navigation.PushAsync(loginpage);
+                await Navigation.PushAsync(new LoginPage());
 
             }
 

@@ -24,8 +24,6 @@ namespace UIMock
         }
         private async Task LoadProfile()
         {
-
-            string AppVersion = App.AppVersion;
             try
             {
                 ShowLoader(true);
@@ -57,7 +55,7 @@ namespace UIMock
                         staffName.Text = profile.CandidateName?.Replace("( Sibling )", "");
                     }
 
-                    if (profile?.Appversion != null && profile.Appversion.ToString() != AppVersion)
+                    if (profile?.Appversion != null && profile.Appversion != App.AppVersion)
                     {
                         appurl = profile.AppUrl.ToString();
                         updateOverlay.IsVisible = true;

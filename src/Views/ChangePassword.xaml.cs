@@ -100,8 +100,7 @@ public partial class ChangePassword : ContentPage
         if (_navigateAfterDismiss)
         {
             _navigateAfterDismiss = false;
-            var homePage = new UIMock.HomePage();
-            await Navigation.PushAsync(homePage);
+            await Navigation.PushAsync(new UIMock.HomePage());
         }
 
     }

@@ -101,8 +101,7 @@ public partial class FeeDashboardPage : ContentPage
     // ==========================================================
     private void OnFeePayClicked(object sender, EventArgs e)
     {
-        var page = new PayFeesPage();
-        Navigation.PushAsync(page);
+        Navigation.PushAsync(new PayFeesPage());
     }
 
     // ==========================================================
@@ -110,8 +109,7 @@ public partial class FeeDashboardPage : ContentPage
     // ==========================================================
     private void OnFeeReceiptClicked(object sender, EventArgs e)
     {
-        var page = new StudentFee();
-        Navigation.PushAsync(page);
+        Navigation.PushAsync(new StudentFee());
     }
 
     // ==========================================================

@@ -77,9 +77,7 @@ namespace maui_welletia.Views
             {
                 e.Cancel = true;
 
-                var navigation = Navigation;
-
-                if (navigation != null && navigation.NavigationStack.Count > 0)
+                if (Navigation != null && Navigation.NavigationStack.Count > 0)
                 {
                     MainThread.BeginInvokeOnMainThread(async () =>
                     {

@@ -174,7 +174,6 @@ public partial class PayFeesPage : ContentPage
         encryptedResponse = encryptedResponse.Trim('"');
 
         var json = aes.Decrypt(encryptedResponse);
-        JsonConvert.DeserializeObject(json);
         var dues = JsonConvert.DeserializeObject
                 <List<FinalFeeSummary>>(json)?
                 .FirstOrDefault();
@@ -182,7 +181,7 @@ public partial class PayFeesPage : ContentPage
         if (dues != null)
         {
             decimal amt = dues.FinalTotal - dues.Discount;
-            lblDueFee.Text = "₹ " + amt.ToString("0.##"); ;
+            lblDueFee.Text = "₹ " + amt.ToString("0.##");
             btnPayNow.IsEnabled = dues.FinalTotal > 0;
 
             btnPayNow.BackgroundColor = Color.FromArgb("#3B82F6");
@@ -195,8 +194,7 @@ public partial class PayFeesPage : ContentPage
     private void OnFeePayClicked(object sender, EventArgs e)
     {
         var dueIds = DueIds ?? _allInstallments.FirstOrDefault()?.Id;
-        var session = SessionD;
-        Navigation.PushAsync(new ConfirmPaymentPage(dueIds,session));
+        Navigation.PushAsync(new ConfirmPaymentPage(dueIds, SessionD));
     }
 
     private void ShowLoader(bool show)

@@ -24,7 +24,6 @@ public partial class Payment : ContentPage
     private string _contact;
     private string _email;
     private string _address;
-    private readonly HttpClient _httpClient = new HttpClient();
 
     string Amount = "0";
 
@@ -75,7 +74,7 @@ public partial class Payment : ContentPage
 
         var payload = new PaymentAmountRequest
         {
-            RegNo = $"{regNo}",
+            RegNo = regNo,
             DueIds = dueIds,
             Session = session,
             SchoolId = "1"

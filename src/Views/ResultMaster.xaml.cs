@@ -20,7 +20,7 @@ public partial class ResultMaster : ContentPage
 
         BusyIndicator.IsRunning = true;
 
-        ResultList = await ((IMessages)new StuMessages()).GetStuResult();
+        ResultList = await new StuMessages().GetStuResult();
 
         monthList.ItemsSource = ResultList;
 
@@ -39,11 +39,7 @@ public partial class ResultMaster : ContentPage
     {
         if (e != null)
         {
-            var parameter = (TappedEventArgs)e;
-
-            var res = parameter.Parameter.ToString();
-
-            Navigation.PushAsync(new ResultView(res));
+            Navigation.PushAsync(new ResultView(e.Parameter.ToString()));
         }
     }
 }

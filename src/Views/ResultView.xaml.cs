@@ -16,8 +16,8 @@ public partial class ResultView : ContentPage
     public async void getresult(string ids)
     {
         string[] result = ids.Split(',');
-        string resultId = result[0].Trim().ToString();
-        string classId = result[1].Trim().ToString();
+        string resultId = result[0].Trim();
+        string classId = result[1].Trim();
         IMessages iSchoolService = new StuMessages();
         ResultDetails = await iSchoolService.GetStuResultDetails(resultId, classId);
         if (ResultDetails == null || ResultDetails.Count == 0)

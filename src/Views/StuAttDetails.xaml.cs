@@ -18,7 +18,7 @@ public partial class StuAttDetails : ContentPage
     {
         ShowLoader(true);
 
-        DayList = await ((IAttendance)new Services.Attendance.Attendance()).GetAttDetails(month);
+        DayList = await new Services.Attendance.Attendance().GetAttDetails(month);
         monthList.ItemsSource = DayList;
 
         if (DayList.Count > 0)

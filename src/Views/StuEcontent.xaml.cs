@@ -35,7 +35,7 @@ public partial class StuEcontent : ContentPage
     {
         ShowLoader(true);
         BusyIndicator.IsRunning = true;
-        ContentList = await ((IMessages)new StuMessages()).GetStuEContent();
+        ContentList = await new StuMessages().GetStuEContent();
         monthList.ItemsSource = ContentList;
          BusyIndicator.IsRunning = false;
         ShowLoader(false);

@@ -22,7 +22,7 @@ public partial class StuTransport : ContentPage
     {
         ShowLoader(true);
         BusyIndicator.IsRunning = true;
-        TransportList = await ((IMessages)new StuMessages()).Gettransportdetails();
+        TransportList = await new StuMessages().Gettransportdetails();
         transportList.ItemsSource = TransportList;
         BusyIndicator.IsRunning = false;
         ShowLoader(false);

@@ -22,7 +22,7 @@ public partial class TestMarks : ContentPage
     {
         ShowLoader(true);
         BusyIndicator.IsRunning = true;
-        TestList = await ((IMessages)new StuMessages()).TestDetailsData();
+        TestList = await new StuMessages().TestDetailsData();
         feelist.ItemsSource = TestList;
         BusyIndicator.IsRunning = false;
         ShowLoader(false);
