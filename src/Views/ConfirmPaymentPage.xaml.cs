@@ -113,7 +113,7 @@ public partial class ConfirmPaymentPage : ContentPage
         ShowLoader(false);
     }
 
-    // 1. Basic Email Validation
+    // Basic Email Validation
     private bool IsValidEmail(string email)
     {
         if (string.IsNullOrWhiteSpace(email)) return false;
@@ -121,7 +121,7 @@ public partial class ConfirmPaymentPage : ContentPage
         return Regex.IsMatch(email, pattern, RegexOptions.IgnoreCase);
     }
 
-    // 2. Basic Mobile Validation (Assuming 10 digits)
+    // Basic Mobile Validation (Assuming 10 digits)
     private bool IsValidMobile(string mobile)
     {
         if (!string.IsNullOrWhiteSpace(mobile) && mobile.Length == 10 && mobile.All(char.IsDigit))

@@ -14,14 +14,13 @@ public partial class PayFeesPage : ContentPage
 {
     private readonly AesEncryption _aes;
 
-    // ✅ Quick UI properties (no XAML change needed)
     public string DueIds { get; set; }
     public string SessionD { get; set; }
 
-    // ✅ API installments
+    // API installments
     private List<FeeInstallment> _allInstallments = new();
 
-    // ✅ Reusable HttpClient
+    // Reusable HttpClient
     private readonly HttpClient _http = new HttpClient();
 
     public PayFeesPage()
@@ -41,7 +40,6 @@ public partial class PayFeesPage : ContentPage
         {
             using var http = new HttpClient();
 
-            // ✅ Correct API wrapper
             var payload = JsonConvert.SerializeObject(new { Registration = registration });
             var encryptedPayload = _aes.Encrypt(payload);
 
@@ -58,7 +56,6 @@ public partial class PayFeesPage : ContentPage
 
             var json = _aes.Decrypt(encryptedResponse);
 
-            // ✅ Correct list
             var data = JsonConvert.DeserializeObject<List<FeeInstallment>>(json)
                        .OrderBy(x => x.DisplayOrder)
                        .ToList();
@@ -74,7 +71,7 @@ public partial class PayFeesPage : ContentPage
                 SessionD = firstInstallment.Session;
             }
 
-            // ✅ First installment due amount check
+            // First installment due amount check
             btnPayNow.IsEnabled = firstInstallment != null && firstInstallment.FeeDue > 0;
 
             if (firstInstallment != null && firstInstallment.FeeDue > 0)
@@ -99,7 +96,7 @@ public partial class PayFeesPage : ContentPage
 
         ShowLoader(false);
     }
-    // ✅ Checkbox logic + Fetch Payable Amount from new API
+    // Checkbox logic + Fetch Payable Amount
     private async void OnInstallmentChecked(object sender, CheckedChangedEventArgs e)
     {
         ShowLoader(true);
@@ -159,7 +156,6 @@ public partial class PayFeesPage : ContentPage
                 10000,
                 256);
         var encryptedPayload = aes.Encrypt(payload);
-        // ✅ Wrap correctly
         var wrappedJson = JsonConvert.SerializeObject(new { Data = encryptedPayload });
         var content = new StringContent(
                 wrappedJson, Encoding.UTF8, "application/json");
@@ -203,7 +199,7 @@ public partial class PayFeesPage : ContentPage
         MainContent.IsEnabled = !show;
     }
 
-    // ✅ FeeInstallment model
+    // FeeInstallment model
     public class FeeInstallment
     {
         public string MTH { get; set; }
@@ -225,7 +221,6 @@ public partial class PayFeesPage : ContentPage
         public decimal Discount { get; set; }
         public decimal Fee { get; set; }
 
-        // ✅ Custom Properties for UI Stability
         public bool IsSelected { get; set; } // Manages the checkbox state
 
         public Color StatusColor => Color == "Red" ? Colors.Red : Colors.Green;
@@ -234,7 +229,7 @@ public partial class PayFeesPage : ContentPage
 
         public string FeeDisplay => $"Fee: ₹ {PayableFee:N0}";
     }
-    // ✅ Request payload for the new API
+    // Request payload of getFeeAmontPaymentsdetails
     public class PaymentAmountRequest
     {
         public string RegNo { get; set; }
@@ -243,7 +238,7 @@ public partial class PayFeesPage : ContentPage
         public string SchoolId { get; set; }
     }
 
-    // ✅ Response from getFeeAmontPaymentsdetails
+    // Response from getFeeAmontPaymentsdetails
     public class FinalFeeSummary
     {
         public decimal TotalDue { get; set; }

@@ -6,7 +6,7 @@ using Microsoft.Maui.Graphics;
 
 namespace maui_welletia.Views
 {
-    // 1. Background Converter
+    // Background Converter
     public class BoolToColorConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -28,7 +28,7 @@ namespace maui_welletia.Views
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
     }
 
-    // 2. Border Converter
+    // Border Converter
     public class BoolToStrokeConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -50,7 +50,7 @@ namespace maui_welletia.Views
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
     }
 
-    // 3. Text Converter
+    // Text Converter
     public class BoolToTextColorConverter : IValueConverter
     {
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
@@ -72,7 +72,7 @@ namespace maui_welletia.Views
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture) => throw new NotImplementedException();
     }
 
-    // 4. Theme-Aware Converter (For Dynamic Status Colors)
+    // Theme-Aware Converter (For Dynamic Status Colors)
     public class ThemeAwareColorConverter : IMultiValueConverter
     {
         public object Convert(object[] values, System.Type targetType, object parameter, System.Globalization.CultureInfo culture)
