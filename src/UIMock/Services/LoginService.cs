@@ -9,13 +9,13 @@ namespace UIMock.Services
     {
         public async Task<UserInfo> Login(string username, string password, string token)
         {
-            HttpClient client = new HttpClient();
+            using HttpClient client = new HttpClient();
             client.BaseAddress = new Uri(AppSettings.ApiUrl + "WelleTiaStudents/UserLogin");
 
             var loginData = new { user = username, password = password, token = token };
             var content = new StringContent(JsonConvert.SerializeObject(loginData), Encoding.UTF8, "application/json");
 
-            HttpResponseMessage response = await client.PostAsync("", content);
+            using HttpResponseMessage response = await client.PostAsync("", content);
             if (response.IsSuccessStatusCode)
             {
                 var rtndata = await response.Content.ReadAsStringAsync();
